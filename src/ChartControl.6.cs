@@ -1,0 +1,427 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
+
+public partial class ChartControl : Control
+{
+   [MethodImpl(MethodImplOptions.NoInlining)]
+   protected virtual void DrawChart(Graphics b)
+   {
+      int width = GetWidth(this);
+      int height = GetHeight(this);
+      int axisX = ContentLeft - 1;
+
+      SolidBrush background = CreateBrush(GetBackColor(this));
+      try
+      {
+         FillRect(b, background, new Rectangle(0, ContentTop, ContentLeft, height - ContentTop - BottomMargin));
+      }
+      finally
+      {
+         if (background != null)
+         {
+            DisposeObject(background);
+         }
+      }
+
+      if (ShowAxisLabels)
+      {
+         DrawText(b, Module.bv<string>(487083359), CreateFont(Module.bz<string>(-276992913), 13f, GraphicsUnit.Pixel), CreateBrush(TextColor), new Point(5, ContentTop - 30));
+         if (ReverseOrder)
+         {
+            DrawText(b, Module.bv<string>(1133616334), CreateFont(Module.bv<string>(2010912838), 13f, GraphicsUnit.Pixel), CreateBrush(TextColor), new Point(5, height - BottomMargin + FooterHeight - 11));
+         }
+      }
+
+      Pen borderPen = CreatePenFromColor(BarColor);
+      try
+      {
+         DrawLineCoords(b, borderPen, ContentLeft, height - BottomMargin + FooterHeight, width, height - BottomMargin + FooterHeight);
+         // Each axis gets an equal share of the height left after the margins and the 8 px gaps.
+         // For example, height 400, ContentTop 40, BottomMargin 60 and 3 axes give
+         // (400-40-60-16)/3 = 94. Axes.Count must be at least one.
+         int axisHeight = (height - ContentTop - BottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
+         for (int i = 0; i < Axes.Count; i++)
+         {
+            // Consecutive axes sit axisHeight + 8 apart, matching the separator bands filled
+            // below.
+            int top = ContentTop + i * axisHeight + i * 8;
+            int bottom = top + axisHeight - 1;
+            DrawLineCoords(b, borderPen, axisX, top, axisX, bottom);
+         }
+      }
+      finally
+      {
+         if (borderPen != null)
+         {
+            DisposeObject(borderPen);
+         }
+      }
+
+      Pen accentPen = CreatePenFromColor(AccentColor);
+      try
+      {
+         int axisHeight = (height - ContentTop - BottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
+         uint step = 0u;
+         long value = 0L;
+         int y = 0;
+         for (int index = 0; index < Axes.Count; index++)
+         {
+            int top = ContentTop + index * axisHeight + index * 8;
+            if (ShowAxisLabels && IsStacked)
+            {
+               Limits2 axis = Axes[index];
+               // The first decrement brings value onto a multiple of Seed. For example, Count 23
+               // with Seed 10 gives step 3, so labels fall at 20, 10, 0. Count -23 gives step 7,
+               // so labels fall at -30, -40.
+               step = (uint)AbsoluteInt(axis.Count) % axis.Seed;
+               if (step == 0u)
+               {
+                  step = axis.Seed;
+               }
+               else if (axis.Count > 0)
+               {
+                  if (axis.Count < (long)(ulong)axis.Seed)
+                  {
+                     step = (uint)axis.Count;
+                  }
+               }
+               else if (axis.Count > -(long)(ulong)axis.Seed)
+               {
+                  step = (uint)((long)(ulong)axis.Seed - -axis.Count);
+               }
+               else
+               {
+                  step = axis.Seed - step;
+               }
+
+               value = axis.Count;
+               // Labels run downward from Count until value drops below axis.Step.
+               while (value >= axis.Step)
+               {
+                  // Only multiples of Seed get a tick and a label. Once one is reached, step
+                  // becomes Seed, so every later value stays on a multiple.
+                  if (value % (long)(ulong)axis.Seed == 0L)
+                  {
+                     step = axis.Seed;
+                     // This maps UpperLimit to top and LowerLimit to top + axisHeight - 1,
+                     // rounding up. For example, limits 0..100 with axisHeight 95 put value 50 at
+                     // top + 47.
+                     y = (int)(top + (long)CeilingValue((double)(((double)axis.UpperLimit - value) / (axis.UpperLimit - axis.LowerLimit) * (axisHeight - 1))));
+                     if (y >= 0 && y <= 100000)
+                     {
+                        if (!IsHighlighted)
+                        {
+                           DrawLineCoords(b, accentPen, axisX, y, axisX - 5, y);
+                        }
+                        // Padding to DigitCount right-aligns the labels. The y offset centres the
+                        // text on the tick.
+                        DrawTextFormatted(b, PadLeftWith(value.ToString(), DigitCount, ' '), GetControlFont(this), CreateBrush(TextColor), new Point(7, y - GetFontHeight(GetControlFont(this)) / 2 + 2), GetTypographicFormat());
+                     }
+                  }
+                  value -= (int)step;
+               }
+            }
+
+            if (index < Axes.Count - 1)
+            {
+               // Alpha 55 makes the separator a faint tint of BarColor. The footer below uses the
+               // same tint.
+               SolidBrush separator = CreateBrush(Color.FromArgb(55, (int)BarColor.R, (int)BarColor.G, (int)BarColor.B));
+               try
+               {
+                  FillRect(b, separator, new Rectangle(axisX, top + axisHeight, width, 8));
+               }
+               finally
+               {
+                  if (separator != null)
+                  {
+                     DisposeObject(separator);
+                  }
+               }
+            }
+         }
+
+         SolidBrush footer = CreateBrush(Color.FromArgb(55, (int)BarColor.R, (int)BarColor.G, (int)BarColor.B));
+         try
+         {
+            FillRect(b, footer, new Rectangle(axisX, height - BottomMargin, width, FooterHeight));
+         }
+         finally
+         {
+            if (footer != null)
+            {
+               DisposeObject(footer);
+            }
+         }
+
+         if (ShowLegend && ChannelCount == 1)
+         {
+            // The count is rounded up, so a partial last column still gets a tick. For example,
+            // 250 px at ColumnWidth 100 gives ticks at 0, 100 and 200.
+            for (int tick = 0; tick < (int)CeilingValue((double)(width - ContentLeft) / (double)ColumnWidth); tick++)
+            {
+               DrawLineCoords(b, accentPen, ContentLeft + ColumnWidth * tick, height - BottomMargin + FooterHeight, ContentLeft + ColumnWidth * tick, height - BottomMargin + FooterHeight - 3);
+            }
+         }
+
+         int x = 0;
+         DrawText(b, Module.bz<string>(1701486128), GetControlFont(this), CreateBrush(TextColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
+         // x advances by the measured size of each piece, so the next text follows it.
+         x += MeasureTextHeight(Module.bz<string>(1701486128), GetControlFont(this));
+
+         Color color = TextColor;
+         Font font = GetControlFont(this);
+         int textY = height - BottomMargin + FooterHeight + 10;
+         // Any interval above 1 is shown in red, in a bold font 5 px larger and raised 5 px.
+         if (ItemInterval > 1)
+         {
+            color = Color.Red;
+            font = CreateFontFromFamily(GetFontFamily(font), GetFontSize(font) + 5f, FontStyle.Bold, GraphicsUnit.Pixel);
+            textY = height - BottomMargin + FooterHeight + 5;
+         }
+         DrawText(b, ItemInterval.ToString(), font, CreateBrush(color), new Point(ContentLeft + x, textY));
+         x += MeasureTextHeight(ItemInterval.ToString(), font);
+         DrawText(b, Module.bz<string>(201766325), GetControlFont(this), CreateBrush(TextColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
+         x += MeasureTextHeight(Module.bv<string>(-2099048541), GetControlFont(this));
+         DrawText(b, Module.ca<string>(736997081), GetControlFont(this), CreateBrush(TextColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
+
+         color = TextColor;
+         font = GetControlFont(this);
+         textY = height - BottomMargin + FooterHeight + 10;
+         if (LabelStep > 1)
+         {
+            color = Color.Red;
+            font = CreateFontFromFamily(GetFontFamily(font), GetFontSize(font) + 5f, FontStyle.Bold, GraphicsUnit.Pixel);
+            textY = height - BottomMargin + FooterHeight + 5;
+         }
+         x += MeasureTextHeight(Module.bw<string>(647753457), GetControlFont(this));
+
+         string text;
+         if (LabelStep == 1)
+         {
+            text = Module.bx<string>(-403929686);
+         }
+         else
+         {
+            // The footer shows twice LabelStep. For example, LabelStep 3 shows 6.
+            int factor = 2 * LabelStep;
+            text = ConcatTwo(Module.bw<string>(1111758118), factor.ToString());
+         }
+         DrawText(b, text, font, CreateBrush(color), new Point(ContentLeft + x, textY));
+      }
+      finally
+      {
+         if (accentPen != null)
+         {
+            DisposeObject(accentPen);
+         }
+      }
+   }
+
+   protected virtual void DrawScrollBar(Graphics b)
+   {
+      int overflow;
+      SolidBrush brush = CreateBrush(ScrollTrackColor);
+      try
+      {
+         // The bounds are rebuilt on every paint. Only Y and height are fixed here.
+         ThumbBounds = new Rectangle(ContentLeft, GetHeight(this) - BottomMargin, 0, FooterHeight);
+
+         // When the offset plus the visible width pass MaxValue, the excess widens the range, so
+         // the thumb shrinks instead of running past the track.
+         if (ScrollOffset + ContentWidth > MaxValue)
+         {
+            overflow = (int)(ScrollOffset + ContentWidth - MaxValue);
+         }
+         else
+         {
+            overflow = 0;
+         }
+
+         if (MaxValue == 0L)
+         {
+            ThumbBounds.Width = 0;
+         }
+         else
+         {
+            // The thumb width is ContentWidth squared over the scroll range. For example,
+            // ContentWidth 200 and MaxValue 1000 give 40.
+            ThumbBounds.Width = (int)((double)ContentWidth / (double)(MaxValue + overflow) * ContentWidth);
+            // If the whole range fits, the width is 0 and no thumb is painted.
+            if (ThumbBounds.Width >= ContentWidth)
+            {
+               ThumbBounds.Width = 0;
+            }
+            else if (ThumbBounds.Width <= 40)
+            {
+               ThumbBounds.Width = 40;
+            }
+         }
+
+         if (MaxValue - MinValue == 0L)
+         {
+            ThumbBounds.X = 0;
+         }
+         else
+         {
+            // The thumb position is ScrollOffset's share of the range, applied to the free track
+            // length and shifted past ContentLeft.
+            ThumbBounds.X = (int)CeilingValue((double)ScrollOffset / (double)(MaxValue - MinValue) * (ContentWidth - ThumbBounds.Width)) + ContentLeft;
+         }
+
+         if (ThumbBounds.X < 0)
+         {
+            ThumbBounds.X = 0;
+         }
+
+         SetBrushColor(brush, ScrollThumbColor2);
+         FillRect(b, brush, ThumbBounds);
+      }
+      finally
+      {
+         if (brush != null)
+         {
+            DisposeObject(brush);
+         }
+      }
+   }
+
+   public virtual void UpdateLayout(int b)
+   {
+      int offset;
+      // Before a drag starts, the thumb is centred on the pointer. During a drag, the grab point
+      // DragOffsetX is kept under the pointer.
+      if (!IsDragStarted)
+      {
+         offset = b - ContentLeft - ThumbBounds.Width / 2;
+      }
+      else
+      {
+         offset = b - ContentLeft - DragOffsetX;
+      }
+
+      // For example, 101 items at interval 2 give MaxValue 201.
+      MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+
+      // When the thumb has no room to move, the offset stays 0, and the division below is never
+      // reached with a zero or negative divisor.
+      if (ContentWidth == MaxValue || ContentWidth <= ThumbBounds.Width)
+      {
+         ScrollOffset = 0L;
+      }
+      else
+      {
+         // This inverts the thumb-position mapping in DrawScrollBar, turning a pixel offset back
+         // into a scroll offset, which is then clamped to 0..range.
+         ScrollOffset = (long)((double)offset / (double)(ContentWidth - ThumbBounds.Width) * (MaxValue - MinValue));
+         if (ScrollOffset < 0L)
+         {
+            ScrollOffset = 0L;
+         }
+         else if (ScrollOffset > MaxValue - MinValue)
+         {
+            ScrollOffset = MaxValue - MinValue;
+         }
+      }
+
+      ArrangeItems(false);
+   }
+
+   public event LabelSelectedHandler SeriesAdded
+   {
+      add
+      {
+         LabelSelectedHandler current = scrollState;
+         LabelSelectedHandler previous;
+         // This is a lock-free add. The loop retries when another thread replaced the handler
+         // between the read and the swap.
+         do
+         {
+            previous = current;
+            LabelSelectedHandler combined = (LabelSelectedHandler)CombineDelegates(previous, value);
+            current = Interlocked.CompareExchange(ref scrollState, combined, previous);
+         }
+         while ((object)current != (object)previous);
+      }
+      remove
+      {
+         LabelSelectedHandler current = scrollState;
+         LabelSelectedHandler previous;
+         do
+         {
+            previous = current;
+            LabelSelectedHandler remaining = (LabelSelectedHandler)RemoveDelegate(previous, value);
+            current = Interlocked.CompareExchange(ref scrollState, remaining, previous);
+         }
+         while ((object)current != (object)previous);
+      }
+   }
+
+   [MethodImpl(MethodImplOptions.NoInlining)]
+   public void AddSeries(string b, Color d, LineShape e = LineShape.Line, bool @as = true, int by = 0)
+   {
+      int position = 0;
+      Series series = new Series();
+      series.XCoordinates = new List<double>();
+      series.YCoordinates = new List<double>();
+      series.XOffsets = new List<double>();
+      series.YOffsets = new List<double>();
+      series.Label = b;
+      // If the label is empty once these substrings are removed, a numbered default is used. The
+      // count is read before Add, so the number is the new series' zero-based index.
+      if (AreEqual(ReplaceText(ReplaceText(ReplaceText(ReplaceText(b, Module.bx<string>(1065508590), ""), Module.bz<string>(532842616), ""), Module.bz<string>(1969120330), ""), Module.bv<string>(1871664533), ""), ""))
+      {
+         int count = SeriesList.Count;
+         series.Label = ConcatTwo(Module.ca<string>(117690296), count.ToString());
+      }
+      series.Tint = d;
+      series.Style = e;
+      series.Enabled = @as;
+      // Out-of-range axis indexes fall back to axis 0.
+      if (by >= Axes.Count)
+      {
+         by = 0;
+      }
+      series.Index = by;
+      SeriesList.Add(series);
+      position = SeriesList.Count - 1;
+      if (scrollState != null)
+      {
+         // The event receives the caller's b, not any substituted label.
+         ItemRemovedEventArgs args = new ItemRemovedEventArgs(b, d, position);
+         scrollState.Invoke(this, args);
+      }
+   }
+
+   public event ItemRemovedHandler LayoutChanged
+   {
+      add
+      {
+         ItemRemovedHandler current = itemRemoved;
+         ItemRemovedHandler previous;
+         do
+         {
+            previous = current;
+            ItemRemovedHandler combined = (ItemRemovedHandler)CombineDelegates(previous, value);
+            current = Interlocked.CompareExchange(ref itemRemoved, combined, previous);
+         }
+         while ((object)current != (object)previous);
+      }
+      remove
+      {
+         ItemRemovedHandler current = itemRemoved;
+         ItemRemovedHandler previous;
+         do
+         {
+            previous = current;
+            ItemRemovedHandler remaining = (ItemRemovedHandler)RemoveDelegate(previous, value);
+            current = Interlocked.CompareExchange(ref itemRemoved, remaining, previous);
+         }
+         while ((object)current != (object)previous);
+      }
+   }
+}

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+public partial class ChartControl : Control {
+    public string Compose(List<double> b, string d = null)
+    {
+        ChartControl e = this;
+        bool lockTaken = false;
+        string result;
+        try {
+            // The lock is released in the finally block only when it was actually taken, so every
+            // early return below still releases it.
+            EnterLock(e, ref lockTaken);
+            if (b.Count == 0)
+            {
+                // An empty string is returned both on success and when input is ignored here or
+                // while closed, so callers cannot tell these apart by the result.
+                return "";
+            }
+            // The values in b match SeriesList by index, one per series.
+            if (b.Count != SeriesList.Count)
+            {
+                return "Dimension error B and Out_Data.Count!";
+            }
+            if (SeriesList[0].XOffsets.Count + 1 >= 2147483647)
+            {
+                return "Data capacity exceeded!";
+            }
+            if (!isOpen)
+            {
+                return "";
+            }
+            if (isEnabled && pendingUpdates >= MaxCacheSize)
+            {
+                ClearBarStates();
+            }
+            // Zero pending updates means this is the first sample, so both bounds start from it.
+            if (pendingUpdates == 0L)
+            {
+                for (int n = 0; n < SeriesList.Count; n++)
+                {
+                    SeriesList[n].Minimum = b[n];
+                    SeriesList[n].Maximum = b[n];
+                }
+            }
+            else
+            {
+                for (int n = 0; n < SeriesList.Count; n++)
+                {
+                    if (SeriesList[n].Minimum < b[n])
+                    {
+                        SeriesList[n].Minimum = b[n];
+                    }
+                    if (SeriesList[n].Maximum > b[n])
+                    {
+                        SeriesList[n].Maximum = b[n];
+                    }
+                }
+            }
+            if (autoFitY)
+            {
+                ComputeBarBounds();
+            }
+            int num = SeriesList.Count;
+            // Each group of 2 * LabelStep buffered samples becomes two points. For example,
+            // LabelStep 3 turns every 6 samples into 2 points.
+            int num2 = 2 * LabelStep;
+            for (int i = 0; i < num; i++)
+            {
+                SeriesList[i].XOffsets.Add(b[i]);
+            }
+            // d may be null. One label is added per sample, so Labels stays aligned with XOffsets.
+            Labels.Add(d);
+            pendingUpdates = SeriesList[0].XOffsets.Count;
+            if (LabelStep != 1)
+            {
+                num2 = 2 * LabelStep;
+                for (int j = 0; j < num; j++)
+                {
+                    SeriesList[j].YOffsets.Add(b[j]);
+                }
+                int count = SeriesList[0].YOffsets.Count;
+                double num3 = 0d;
+                double num4 = 0d;
+                int maxIndex = 0;
+                int minIndex = 0;
+                if (count >= num2)
+                {
+                    // count / num2 is the number of full groups, and each adds two points. If
+                    // those points would pass ContentWidth, the layout is recalculated and the
+                    // buffer is kept.
+                    if (autoFitX && (int)(MaxValue + 2 * (count / num2)) > ContentWidth)
+                    {
+                        RecalculateLayout(true);
+                    }
+                    else
+                    {
+                        for (int l = 0; l < num; l++)
+                        {
+                            for (int m = 0; m < SeriesList[l].YOffsets.Count; m++)
+                            {
+                                double value = SeriesList[l].YOffsets[m];
+                                if (m % num2 == 0)
+                                {
+                                    num3 = value;
+                                    num4 = value;
+                                    maxIndex = 0;
+                                    minIndex = 0;
+                                }
+                                else if (num3 < value)
+                                {
+                                    num3 = value;
+                                    maxIndex = m;
+                                }
+                                else if (num4 > value)
+                                {
+                                    num4 = value;
+                                    minIndex = m;
+                                }
+                                if ((m + 1) % num2 == 0)
+                                {
+                                    // The extreme reached first is added first, so each pair stays
+                                    // in time order.
+                                    if (maxIndex > minIndex)
+                                    {
+                                        SeriesList[l].YCoordinates.Add(num4);
+                                        SeriesList[l].YCoordinates.Add(num3);
+                                    }
+                                    else
+                                    {
+                                        SeriesList[l].YCoordinates.Add(num3);
+                                        SeriesList[l].YCoordinates.Add(num4);
+                                    }
+                                }
+                            }
+                            SeriesList[l].YOffsets.Clear();
+                        }
+                    }
+                    ItemCount = SeriesList[0].YCoordinates.Count;
+                    // For example, 4 items at ItemInterval 5 give MaxValue (4 - 1) * 5 + 1 = 16.
+                    MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+                    UpdateScrollOffset(2);
+                }
+            }
+            else
+            {
+                num2 = LabelStep;
+                if (autoFitX)
+                {
+                    RecalculateLayout(true);
+                }
+                else
+                {
+                    for (int k = 0; k < num; k++)
+                    {
+                        SeriesList[k].YCoordinates.Add(b[k]);
+                    }
+                    ItemCount = SeriesList[0].YCoordinates.Count;
+                    MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+                    UpdateScrollOffset(1);
+                }
+            }
+            processedCount++;
+            ArrangeItems(true);
+            result = "";
+        } finally {
+            if (lockTaken)
+            {
+                ExitLock(e);
+            }
+        }
+        return result;
+    }
+}
