@@ -231,7 +231,7 @@ public class CurveOptions : ObservableObject
     [MethodImpl(MethodImplOptions.NoInlining)]
     set
     {
-      PropertyChangedExtensions.SetProperty<bool>(this, ref this.manualAssignFlag, value, this.GetRaisePropertyChanged(), "manualAssign");
+      PropertyChangedExtensions.SetProperty<bool>(this, ref this.manualAssignFlag, value, this.GetRaisePropertyChanged(), nameof (ManualAssign));
     }
   }
 
@@ -244,10 +244,10 @@ public class CurveOptions : ObservableObject
     [MethodImpl(MethodImplOptions.NoInlining)]
     set
     {
-      // oneCurveMode is raised before ManualAssign changes, so its listeners still read the old
+      // OneCurveMode is raised before ManualAssign changes, so its listeners still read the old
       // ManualAssign value. Turning one-curve mode on always clears manual assignment; turning it
       // off leaves manual assignment as it was.
-      PropertyChangedExtensions.SetProperty<bool>(this, ref this.oneCurveFlag, value, this.GetRaisePropertyChanged(), "oneCurveMode");
+      PropertyChangedExtensions.SetProperty<bool>(this, ref this.oneCurveFlag, value, this.GetRaisePropertyChanged(), nameof (OneCurveMode));
       if (value)
         this.ManualAssign = false;
     }

@@ -302,7 +302,7 @@ public partial class MainWindow : Window {
 	}
 
 	private void OnBisItemClick(object sender, RoutedEventArgs e) {
-		chartControl.ShowYLabels = api.IsChecked;
+		chartControl.ShowYLabels = bisMenuItem.IsChecked;
 	}
 
 	private void OnBipItemClick(object sender, RoutedEventArgs e) {
@@ -332,8 +332,8 @@ public partial class MainWindow : Window {
 	}
 
 	private void OnBiwxItemClick(object sender, RoutedEventArgs e) {
-		chartControl.AllowHorizontalZoom = app.IsChecked;
-		chartControl.AllowVerticalZoom = app.IsChecked;
+		chartControl.AllowHorizontalZoom = biwxMenuItem.IsChecked;
+		chartControl.AllowVerticalZoom = biwxMenuItem.IsChecked;
 	}
 
 	private void OnBiiItemClick(object sender, RoutedEventArgs e) {

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 
 public partial class MainWindow : Window
@@ -104,6 +105,8 @@ public partial class MainWindow : Window
 		columnListView = new ListView();
 		FrameworkElementFactory columnCheck = new FrameworkElementFactory(typeof(CheckBox));
 		columnCheck.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(HandleColumnUnchecked));
+		columnCheck.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IndexColumnCheck"));
+		columnCheck.SetBinding(ContentControl.ContentProperty, new Binding("IndexColumn"));
 		columnListView.ItemTemplate = new DataTemplate { VisualTree = columnCheck };
 
 		selectAllMenuItem = new MenuItem();
@@ -116,16 +119,23 @@ public partial class MainWindow : Window
 		FrameworkElementFactory indexCheck = new FrameworkElementFactory(typeof(CheckBox));
 		indexCheck.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(HandleIndexUnchecked));
 		indexCheck.AddHandler(ToggleButton.UncheckedEvent, new RoutedEventHandler(HandleAxisReset));
+		indexCheck.SetBinding(ToggleButton.IsCheckedProperty, new Binding("DataColumnCheck"));
+		indexCheck.SetBinding(ContentControl.ContentProperty, new Binding("DataColumn"));
 		FrameworkElementFactory axisNumberBox = new FrameworkElementFactory(typeof(TextBox));
+		axisNumberBox.SetBinding(TextBox.TextProperty, new Binding("DataColumnAxisNum"));
 		axisNumberBox.AddHandler(UIElement.LostFocusEvent, new RoutedEventHandler(RenumberAxisNumbers));
 		axisNumberBox.AddHandler(UIElement.PreviewKeyDownEvent, new KeyEventHandler(HandleEnterKeyNavigation));
 		indexPanel.AppendChild(indexCheck);
 		indexPanel.AppendChild(axisNumberBox);
+		indexPanel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
 		columnList.ItemTemplate = new DataTemplate { VisualTree = indexPanel };
+		columnList.SelectionMode = SelectionMode.Extended;
 
 		MenuItem checkAllItem = new MenuItem();
+		checkAllItem.Header = "Check";
 		checkAllItem.Click += CheckAllColumns;
 		MenuItem uncheckAllItem = new MenuItem();
+		uncheckAllItem.Header = "Uncheck";
 		uncheckAllItem.Click += UncheckAllColumns;
 		columnList.ContextMenu = new ContextMenu();
 		columnList.ContextMenu.Items.Add(checkAllItem);
@@ -173,6 +183,7 @@ public partial class MainWindow : Window
 		labelStatus = new Label();
 
 		loadingGrid = new Grid();
+		loadingGrid.AllowDrop = true;
 		loadingGrid.Drop += OnFileDrop;
 		chartRow = new RowDefinition();
 		loadingGrid.RowDefinitions.Add(chartRow);
@@ -187,30 +198,54 @@ public partial class MainWindow : Window
 		FrameworkElementFactory channelPanel = new FrameworkElementFactory(typeof(StackPanel));
 		FrameworkElementFactory channelCheck = new FrameworkElementFactory(typeof(CheckBox));
 		channelCheck.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(OnChannelCheckChanged));
+		channelCheck.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Show"));
+		channelCheck.SetBinding(ContentControl.ContentProperty, new Binding("Name"));
 		FrameworkElementFactory stepToggle = new FrameworkElementFactory(typeof(ToggleButton));
 		stepToggle.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(OnStepModeToggled));
 		FrameworkElementFactory colorButton = new FrameworkElementFactory(typeof(Button));
 		colorButton.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(OnPickColor));
+		colorButton.SetBinding(Control.BackgroundProperty, new Binding("color"));
+		colorButton.SetValue(FrameworkElement.WidthProperty, 16d);
+		FrameworkElementFactory styleBox = new FrameworkElementFactory(typeof(ComboBox));
+		styleBox.SetValue(ItemsControl.ItemsSourceProperty, Enum.GetNames(typeof(LineShape)));
+		styleBox.SetBinding(Selector.SelectedIndexProperty, new Binding("Type"));
+		styleBox.AddHandler(Selector.SelectionChangedEvent, new SelectionChangedEventHandler(OnStyleSelectionChanged));
 		channelPanel.AppendChild(channelCheck);
 		channelPanel.AppendChild(stepToggle);
 		channelPanel.AppendChild(colorButton);
+		channelPanel.AppendChild(styleBox);
+		channelPanel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
 		ChannelList.ItemTemplate = new DataTemplate { VisualTree = channelPanel };
+		ChannelList.SelectionMode = SelectionMode.Extended;
+		Style itemStyle = new Style(typeof(ListViewItem));
+		itemStyle.Setters.Add(new EventSetter(UIElement.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(OnListItemClick)));
+		ChannelList.ItemContainerStyle = itemStyle;
+		columnList.ItemContainerStyle = itemStyle;
 
 		MenuItem reindexItem = new MenuItem();
+		reindexItem.Header = "Own axis";
 		reindexItem.Click += ReindexAxes;
 		MenuItem selectAllItem = new MenuItem();
+		selectAllItem.Header = "Show";
 		selectAllItem.Click += OnSelectAllClick;
 		MenuItem deselectAllItem = new MenuItem();
+		deselectAllItem.Header = "Hide";
 		deselectAllItem.Click += OnDeselectAllClick;
 		MenuItem resetIndicesItem = new MenuItem();
+		resetIndicesItem.Header = "Axis per channel";
 		resetIndicesItem.Click += ResetAxisIndices;
 		MenuItem clearIndicesItem = new MenuItem();
+		clearIndicesItem.Header = "One axis";
 		clearIndicesItem.Click += ClearAxisIndices;
 		MenuItem resetItem = new MenuItem();
+		resetItem.Header = "Show all";
 		resetItem.Click += OnResetClick;
 		MenuItem hideAllItem = new MenuItem();
+		hideAllItem.Header = "Hide all";
 		hideAllItem.Click += HideAllChannels;
 		ToggleAllMenuItem = new MenuItem();
+		ToggleAllMenuItem.Header = "One at a time";
+		ToggleAllMenuItem.IsCheckable = true;
 		ToggleAllMenuItem.Click += OnAutoFitToggled;
 		ChannelList.ContextMenu = new ContextMenu();
 		ChannelList.ContextMenu.Items.Add(reindexItem);
@@ -225,6 +260,79 @@ public partial class MainWindow : Window
 		hostGrid = new Grid();
 		formsHost = new System.Windows.Forms.Integration.WindowsFormsHost();
 		hostGrid.Children.Add(formsHost);
+
+		// Menus: File, View (display flags), import options and the index column.
+		fileMenuItem.Header = "File";
+		editMenuItem.Header = "Open";
+		resetZoomMenuItem.Header = "New";
+		hValSegMenuItem.Header = "About";
+		fallbackMenuItem.Header = "Version";
+		mouseValMenuItem.Header = "Licence";
+		fileMenuItem.Items.Add(editMenuItem);
+		fileMenuItem.Items.Add(resetZoomMenuItem);
+		fileMenuItem.Items.Add(new Separator());
+		fileMenuItem.Items.Add(hValSegMenuItem);
+		fileMenuItem.Items.Add(fallbackMenuItem);
+		fileMenuItem.Items.Add(mouseValMenuItem);
+		viewMenuItem.Header = "View";
+		AddOptionItem(viewMenuItem, bioMenuItem, "Top head", "showTopHead");
+		AddOptionItem(viewMenuItem, bisMenuItem, "Y labels", "showVValSeg");
+		AddOptionItem(viewMenuItem, bipMenuItem, "Left head", "showLeftHead");
+		AddOptionItem(viewMenuItem, biqMenuItem, "Bottom head", "showBottomHead");
+		AddOptionItem(viewMenuItem, bitMenuItem, "X labels", "showHValSeg");
+		AddOptionItem(viewMenuItem, birMenuItem, "Scroll bar", "showHScroll");
+		AddOptionItem(viewMenuItem, bjiMenuItem, "Grid", "showGrid");
+		AddOptionItem(viewMenuItem, biuvMenuItem, "Pan", "allowDrag");
+		AddOptionItem(viewMenuItem, biwxMenuItem, "Zoom", "allowScale");
+		AddOptionItem(viewMenuItem, biiMenuItem, "Right-click cut", "allowTruncate");
+		AddOptionItem(viewMenuItem, bihMenuItem, "Values under pointer", "showMouseVal");
+		displayMenuItem.Header = "Import";
+		AddOptionItem(displayMenuItem, importMenuItem, "Assign columns", "ManualAssign");
+		AddOptionItem(displayMenuItem, exportMenuItem, "One curve", "OneCurveMode");
+		AddOptionItem(displayMenuItem, selectAllMenuItem, "First row is names", "isFirstRow2Nmae");
+		AddOptionItem(displayMenuItem, gridMenuItem, "Hex values", "HexMode");
+		AddOptionItem(displayMenuItem, zoomMenuItem, "Auto adapt", "AutoAdapt");
+		axisComboBox.ItemsSource = Enum.GetValues(typeof(EvnoVan.HexType));
+		axisComboBox.SetBinding(Selector.SelectedItemProperty, new Binding("HexModeType") { Source = Options, Mode = BindingMode.TwoWay });
+		displayMenuItem.Items.Add(axisComboBox);
+		columnMenuItem.Header = "Index column";
+		mainMenu.Items.Add(fileMenuItem);
+		mainMenu.Items.Add(viewMenuItem);
+		mainMenu.Items.Add(displayMenuItem);
+		mainMenu.Items.Add(columnMenuItem);
+
+		// Placement: the menu, the body (side lists beside the chart) and the status line.
+		rootGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+		rootGrid.RowDefinitions.Add(new RowDefinition());
+		rootGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+		rootGrid.Children.Add(mainMenu);
+		Grid.SetRow(chartGrid, 1);
+		rootGrid.Children.Add(chartGrid);
+		Grid.SetRow(statusPanel, 2);
+		rootGrid.Children.Add(statusPanel);
+		statusPanel.Orientation = Orientation.Horizontal;
+		statusPanel.Children.Add(labelVersion);
+		statusPanel.Children.Add(labelUser);
+		statusPanel.Children.Add(labelStatus);
+		statusPanel.Children.Add(statusText);
+		chartGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(240) });
+		chartGrid.ColumnDefinitions.Add(new ColumnDefinition());
+		chartGrid.Children.Add(sideGrid);
+		Grid.SetColumn(loadingGrid, 1);
+		chartGrid.Children.Add(loadingGrid);
+		sideGrid.RowDefinitions.Add(new RowDefinition());
+		sideGrid.RowDefinitions.Add(new RowDefinition());
+		sideGrid.RowDefinitions.Add(new RowDefinition());
+		sideGrid.Children.Add(ChannelList);
+		Grid.SetRow(columnListView, 1);
+		sideGrid.Children.Add(columnListView);
+		Grid.SetRow(columnList, 2);
+		sideGrid.Children.Add(columnList);
+		loadingGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+		loadingGrid.Children.Add(hostGrid);
+		Grid.SetRow(chartHostGrid, 1);
+		chartHostGrid.Children.Add(chartHost);
+		loadingGrid.Children.Add(chartHostGrid);
 	}
 
 	/// <summary>
@@ -257,7 +365,7 @@ public partial class MainWindow : Window
 		RegistryPersistence.LoadState();
 		// Only a result of exactly 1 counts as a match. Every other return value leaves the window
 		// inactive.
-		if (Encryption(GetBytes(GetAsciiEncoding(), RegistryPersistence.HashedValue), GetBytes(GetAsciiEncoding(), ServerUrl)) == 1)
+		if (MainWindow3.Encryption(GetBytes(GetAsciiEncoding(), RegistryPersistence.HashedValue), GetBytes(GetAsciiEncoding(), ServerUrl)) == 1)
 		{
 			IsActivated = true;
 			InstallPath = RegistryPersistence.HashedValue;
@@ -315,7 +423,7 @@ public partial class MainWindow : Window
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void ShowFatalError()
 	{
-		SetTitle(string.Empty);
+		SetTitle(this, string.Empty);
 	}
 
 	internal static Thread CreateThread(ThreadStart start)
@@ -539,6 +647,31 @@ public partial class MainWindow : Window
 	internal static System.Drawing.Color GetControlBackColor(System.Windows.Forms.Control control)
 	{
 		return control.BackColor;
+	}
+
+	internal static System.Text.Encoding GetAsciiEncoding()
+	{
+		return System.Text.Encoding.ASCII;
+	}
+
+	internal static byte[] GetBytes(System.Text.Encoding encoding, string text)
+	{
+		return encoding.GetBytes(text);
+	}
+
+	internal static string GetStringFromBytes(System.Text.Encoding encoding, byte[] bytes)
+	{
+		return encoding.GetString(bytes);
+	}
+
+	internal static string Concatenate(string first, string second)
+	{
+		return first + second;
+	}
+
+	internal static string GetExceptionMessage(Exception exception)
+	{
+		return exception.Message;
 	}
 
 	internal static MessageBoxResult ShowMessage(string message)

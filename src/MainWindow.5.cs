@@ -15,7 +15,7 @@ public partial class MainWindow : Window
     /// flag that picks the title. Every member reaches the window through Owner, so Owner must be
     /// set before any of them runs.
     /// </summary>
-    private sealed class ChartActions
+    private sealed partial class ChartActions
     {
         public string Caption;
         public MainWindow Owner;

@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 
-public partial class MainWindow : Window, IComponentConnector, IStyleConnector
+public partial class MainWindow : Window
 {
 	private void OnListItemClick(object sender, RoutedEventArgs e)
 	{
@@ -202,9 +202,9 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 		this.chartControl.ChannelCount = axisIndices.Count + 1;
 		for (int k = 0; k < this.chartControl.SeriesList.Count; k++)
 		{
-			// The series axis (hd) mirrors each channel's AxisIndex, so channels and SeriesList
+			// The series axis (Index) mirrors each channel's AxisIndex, so channels and SeriesList
 			// must have the same order and length.
-			this.chartControl.SeriesList[k].hd = this.channels[k].AxisIndex;
+			this.chartControl.SeriesList[k].Index = this.channels[k].AxisIndex;
 		}
 		this.chartControl.ResetSamplePoints();
 		this.chartControl.FlushPending();
@@ -221,7 +221,7 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 		this.chartControl.ChannelCount = this.chartControl.SeriesList.Count;
 		for (int i = 0; i < this.chartControl.SeriesList.Count; i++)
 		{
-			this.chartControl.SeriesList[i].hd = i;
+			this.chartControl.SeriesList[i].Index = i;
 			this.channels[i].AxisIndex = i;
 		}
 		this.chartControl.ResetSamplePoints();
@@ -233,7 +233,7 @@ public partial class MainWindow : Window, IComponentConnector, IStyleConnector
 		// Puts every series on axis 0, sharing one axis.
 		for (int i = 0; i < this.chartControl.SeriesList.Count; i++)
 		{
-			this.chartControl.SeriesList[i].hd = 0;
+			this.chartControl.SeriesList[i].Index = 0;
 			this.channels[i].AxisIndex = 0;
 		}
 		this.chartControl.ChannelCount = 1;
