@@ -7,6 +7,11 @@ using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 
+// Runs alone: its blocking requests hold thread-pool threads that timing-bound tests beside it need.
+[CollectionDefinition("network", DisableParallelization = true)]
+public class NetworkCollection { }
+
+[Collection("network")]
 public class NetworkTests
 {
     static readonly Encoding Gb2312 = Encoding.GetEncoding("gb2312");
