@@ -80,6 +80,8 @@ public partial class MainWindow : Window
 		columnListView.ItemsSource = columns;
 		columnList.ItemsSource = columns;
 		chartControl = new ChartControl();
+		// The chart's heads and labels are drawn light on its back colour.
+		SetControlBackColor(chartControl, System.Drawing.Color.Black);
 		SetHostChild(formsHost, chartControl);
 		chartControl.SelectionChanged += OnChartSelectionChanged;
 
