@@ -11,9 +11,13 @@ public class ModelTests
     public void OneCurveMode_OnClearsManualAssign_OffLeavesIt(bool oneCurve, bool manualAfter)
     {
         var options = new CurveOptions { OneCurveMode = !oneCurve, ManualAssign = true };
+        var names = new List<string>();
+        options.PropertyChanged += (sender, e) => names.Add(e.PropertyName);
         options.OneCurveMode = oneCurve;
         Assert.Equal(oneCurve, options.OneCurveMode);
         Assert.Equal(manualAfter, options.ManualAssign);
+        // Raised under the properties' own names, which the menu's bindings listen for.
+        Assert.Equal(oneCurve ? new[] { "OneCurveMode", "ManualAssign" } : new[] { "OneCurveMode" }, names);
     }
 
     [Theory]
