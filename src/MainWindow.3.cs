@@ -184,6 +184,7 @@ public partial class MainWindow : Window
 
 		loadingGrid = new Grid();
 		loadingGrid.AllowDrop = true;
+		loadingGrid.Background = System.Windows.Media.Brushes.Transparent;
 		loadingGrid.Drop += OnFileDrop;
 		chartRow = new RowDefinition();
 		loadingGrid.RowDefinitions.Add(chartRow);

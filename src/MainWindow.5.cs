@@ -57,6 +57,7 @@ public partial class MainWindow : Window
                     Name = ConcatText(Module.bw<string>(1024024043), column.ColumnIndex.ToString()),
                     Show = true,
                     Type = 0,
+                    AxisIndex = Owner.selectedColumns[i].AxisIndex,
                     color = CreateSolidBrush(Owner.ToMediaColor(Owner.seriesPalette[i % Owner.seriesPalette.Length]))
                 });
                 // The list starts empty, so the series has no samples until values are appended to
@@ -293,6 +294,7 @@ public partial class MainWindow : Window
                     Name = ColumnNames[Owner.Owner.selectedColumns[i].ColumnIndex],
                     Show = true,
                     Type = 0,
+                    AxisIndex = Owner.Owner.selectedColumns[i].AxisIndex,
                     color = CreateChannelBrush(Owner.Owner.ToMediaColor(Owner.Owner.seriesPalette[i % Owner.Owner.seriesPalette.Length]))
                 });
                 Owner.Owner.dataRows.Add(new List<double>());
