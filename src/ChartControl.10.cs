@@ -36,8 +36,8 @@ public partial class ChartControl : Control
 			else if (pendingUpdates != ContentWidth)
 			{
 				LabelStep = 1;
-				// A single point would make the divisor zero.
-				if (ContentWidth != 1 && pendingUpdates != 1L)
+				// No point or a single point would make the divisor negative or zero.
+				if (ContentWidth != 1 && pendingUpdates > 1L)
 				{
 					// Spreads the points so that the first and last points land on the edges; 11
 					// points over 300 pixels gives floor(299 / 10) = 29.

@@ -262,8 +262,8 @@ public partial class ChartControl : Control
             return;
         }
 
-        // Locks are taken as syncLock first, then this. OnKeyDown takes only this, so that order
-        // is kept.
+        // Locks are taken as syncLock first, then this, the order OnKeyDown and the data path
+        // keep too.
         var lockObject = syncLock;
         bool lockTaken = false;
         try
@@ -395,9 +395,14 @@ public partial class ChartControl : Control
                 // when a fit ran.
                 if (pendingUpdates != 0L)
                 {
+                    var lockObject = syncLock;
+                    bool syncLockTaken = false;
                     bool lockTaken = false;
                     try
                     {
+                        // syncLock first, then this, as the data path takes them: the layout
+                        // rebuilds the series under syncLock.
+                        EnterLock(lockObject, ref syncLockTaken);
                         EnterLock(this, ref lockTaken);
                         RecalculateLayout(false);
                         ComputeBarBounds();
@@ -409,6 +414,10 @@ public partial class ChartControl : Control
                         if (lockTaken)
                         {
                             ExitLock(this);
+                        }
+                        if (syncLockTaken)
+                        {
+                            ExitLock(lockObject);
                         }
                     }
                 }

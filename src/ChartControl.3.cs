@@ -301,7 +301,10 @@ public partial class ChartControl : Control
         foreach (Annotation annotation in overlay.Annotations)
         {
             // Rows are stacked one font height apart, inside a 5 px padding.
-            DrawText(g, annotation.Text, GetControlFont(this), CreateBrush(overlay.BorderColor), (PointF)new Point(5 + overlay.LastPoint.X, 5 + overlay.LastPoint.Y + counter * GetFontHeight(GetControlFont(this))));
+            using (SolidBrush textBrush = CreateBrush(overlay.BorderColor))
+            {
+                DrawText(g, annotation.Text, GetControlFont(this), textBrush, (PointF)new Point(5 + overlay.LastPoint.X, 5 + overlay.LastPoint.Y + counter * GetFontHeight(GetControlFont(this))));
+            }
             if (annotation.IsActive)
             {
                 using (Pen linePen = CreatePen(annotation.Highlight, 6f))

@@ -378,7 +378,7 @@ public partial class ChartControl : Control
 		{
 			// ScrollOffset and the limits are changed under the lock on this, as the data path
 			// changes them. syncLock is not needed: nothing here rebuilds the series, and the
-			// import thread takes syncLock while holding this.
+			// import thread takes syncLock before this.
 			bool lockTaken = false;
 			try
 			{

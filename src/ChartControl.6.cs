@@ -119,7 +119,10 @@ public partial class ChartControl : Control
                         }
                         // Padding to DigitCount right-aligns the labels. The y offset centres the
                         // text on the tick.
-                        DrawTextFormatted(b, PadLeftWith(value.ToString(), DigitCount, ' '), GetControlFont(this), CreateBrush(TextColor), new Point(7, y - GetFontHeight(GetControlFont(this)) / 2 + 2), GetTypographicFormat());
+                        using (SolidBrush labelBrush = CreateBrush(TextColor))
+                        {
+                           DrawTextFormatted(b, PadLeftWith(value.ToString(), DigitCount, ' '), GetControlFont(this), labelBrush, new Point(7, y - GetFontHeight(GetControlFont(this)) / 2 + 2), GetTypographicFormat());
+                        }
                      }
                   }
                   value -= (int)step;
@@ -307,9 +310,9 @@ public partial class ChartControl : Control
       // For example, 101 items at interval 2 give MaxValue 201.
       MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
 
-      // When the thumb has no room to move, the offset stays 0, and the division below is never
-      // reached with a zero or negative divisor.
-      if (ContentWidth == MaxValue || ContentWidth <= ThumbBounds.Width)
+      // When the whole range fits or the thumb has no room to move, the offset stays 0, and the
+      // division below is never reached with a zero or negative divisor.
+      if (ContentWidth >= MaxValue || ContentWidth <= ThumbBounds.Width)
       {
          ScrollOffset = 0L;
       }

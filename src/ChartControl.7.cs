@@ -280,10 +280,15 @@ public partial class ChartControl : Control
 		{
 			return;
 		}
+		object obj = this.syncLock;
+		bool syncFlag = false;
 		ChartControl self = this;
 		bool flag = false;
 		try
 		{
+			// syncLock first, then this, as in the reset methods: the layout rebuilds the series
+			// under syncLock.
+			Monitor.Enter(obj, ref syncFlag);
 			Monitor.Enter(self, ref flag);
 			this.RecalculateLayout(false);
 			this.ArrangeItems(false);
@@ -293,6 +298,10 @@ public partial class ChartControl : Control
 			if (flag)
 			{
 				Monitor.Exit(self);
+			}
+			if (syncFlag)
+			{
+				Monitor.Exit(obj);
 			}
 		}
 	}

@@ -6,11 +6,15 @@ public partial class ChartControl : Control {
     public string Compose(List<double> b, string d = null)
     {
         ChartControl e = this;
+        object lockObject = syncLock;
+        bool syncLockTaken = false;
         bool lockTaken = false;
         string result;
         try {
-            // The lock is released in the finally block only when it was actually taken, so every
-            // early return below still releases it.
+            // The locks are released in the finally block only when they were actually taken, so
+            // every early return below still releases them. syncLock comes first, then this, as
+            // in the reset methods, since clearing or rebuilding the series takes syncLock.
+            EnterLock(lockObject, ref syncLockTaken);
             EnterLock(e, ref lockTaken);
             if (b.Count == 0)
             {
@@ -168,6 +172,10 @@ public partial class ChartControl : Control {
             if (lockTaken)
             {
                 ExitLock(e);
+            }
+            if (syncLockTaken)
+            {
+                ExitLock(lockObject);
             }
         }
         return result;

@@ -8,9 +8,14 @@ public partial class ChartControl : Control
 {
 	public string PopulateSeries(List<List<double>> values, List<string> labels = null)
 	{
+		object lockObject = syncLock;
+		bool syncLockTaken = false;
 		bool lockTaken = false;
 		try
 		{
+			// syncLock first, then this, as in the reset methods: clearing or rebuilding the
+			// series below takes syncLock.
+			EnterLock(lockObject, ref syncLockTaken);
 			EnterLock(this, ref lockTaken);
 			if (values.Count == 0)
 			{
@@ -225,6 +230,10 @@ public partial class ChartControl : Control
 			{
 				ExitLock(this);
 			}
+			if (syncLockTaken)
+			{
+				ExitLock(lockObject);
+			}
 		}
 	}
 
@@ -260,9 +269,10 @@ public partial class ChartControl : Control
 
 	public void RaiseSelectionChanged(int first, int second)
 	{
-		if (selectionChangedHandlers != null)
+		RowMovedHandler handlers = selectionChangedHandlers;
+		if (handlers != null)
 		{
-			selectionChangedHandlers(this, first, second);
+			handlers(this, first, second);
 		}
 	}
 

@@ -751,7 +751,7 @@ public partial class ChartControl : Control
 		}
 	}
 
-	[DefaultValue(typeof(Color), "163, 72, 165)")]
+	[DefaultValue(typeof(Color), "163, 72, 165")]
 	[Description("行头线条颜色")]
 	[Category("Customs")]
 	public Color RowHeaderLineColor

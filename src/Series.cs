@@ -22,7 +22,8 @@ public class Series
 	public int Index;
 
 	/// <summary>
-	/// Both limits stay 0.0 until assigned.
+	/// Both limits stay 0.0 until assigned. Minimum holds the largest value stored and Maximum the
+	/// smallest: PopulateSeries and Compose write them so, and ComputeBarBounds reads them so.
 	/// </summary>
 	public double Minimum;
 

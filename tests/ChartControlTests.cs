@@ -173,6 +173,10 @@ public class ChartControlTests
         // 100 px of track over a 2000 px range is about 428 items.
         Assert.InRange(first - c.First, 420, 436);
         Assert.True(Is(Draw(c), 400, 350, c.ScrollThumbColor));
+        // 100 items fit in the 740 px, so a drag on the strip scrolls nothing.
+        c = Filled(100, 1, i => 0);
+        c.Drag(MouseButtons.Left, 500, 350, 400, 350);
+        Assert.Equal(0, c.First);
     }
 
     [Fact]
@@ -357,6 +361,27 @@ public class ChartControlTests
         c.ResetView();
         Assert.Equal(new[] { 0, 0, 0, -1 }, new[] { c.SeriesList.Count, c.Labels.Count, c.First, c.Last });
         Assert.Equal(1, views);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AddingDataThatRebuildsTheSeriesWhileAResetRunsOnAnotherThreadDoesNotDeadlock(bool compose)
+    {
+        var c = new Probe { Size = new Size(800, 400), AutoFitX = true, IsOpen = true };
+        c.AddSeries("s", Color.Lime);
+        var adder = new Thread(() => { if (compose) c.Compose(new List<double> { 1 }); else c.PopulateSeries(new List<List<double>> { new List<double> { 1, 2 } }); }) { IsBackground = true };
+        var reset = new Thread(c.ClearBarStates) { IsBackground = true };
+        // Holding the series lock stops the adder at its layout step, then the reset starts.
+        lock (c.SeriesList)
+        {
+            foreach (var t in new[] { adder, reset })
+            {
+                t.Start();
+                for (int i = 0; i < 250 && (t.ThreadState & ThreadState.WaitSleepJoin) == 0; i++) Thread.Sleep(20);
+            }
+        }
+        Assert.True(adder.Join(5000) && reset.Join(5000));
     }
 
     [Fact]
