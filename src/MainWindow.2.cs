@@ -62,6 +62,8 @@ public partial class MainWindow : Window {
 					ReleaseViewModel();
 				}
 				catch {
+					// A failed load still gives the menu and drag-drop back.
+					ReleaseViewModel();
 					MessageBox.Show(">>> Error : Something wrong while searching for cell or string to analyze. Pleasee check your copy.");
 				}
 			}
@@ -119,10 +121,11 @@ public partial class MainWindow : Window {
 									break;
 								}
 
-								// Only the last block can end in the terminating NUL, so it is
-								// dropped there and kept nowhere else.
-								if (streamReader.EndOfStream && buffer[read - 1] == '\x0000') {
-									streamWriter.Write(buffer, 0, read - 1);
+								// The text ends at its terminating NUL; the block may hold more
+								// bytes after it, and those are dropped with it.
+								int end = Array.IndexOf(buffer, '\x0000', 0, read);
+								if (end >= 0) {
+									streamWriter.Write(buffer, 0, end);
 									break;
 								}
 

@@ -24,10 +24,17 @@ public partial class MainWindow : Window
             {
                 Owner.dataRows.Clear();
                 Owner.columnNames.Clear();
-                CloseStream(fileStream);
-                DisposeStream(fileStream);
-                CloseReader(sr);
-                DisposeReader(sr);
+                // An exception may end the import before the file or the reader is open.
+                if (fileStream != null)
+                {
+                    CloseStream(fileStream);
+                    DisposeStream(fileStream);
+                }
+                if (sr != null)
+                {
+                    CloseReader(sr);
+                    DisposeReader(sr);
+                }
             }
 
             try
@@ -235,8 +242,9 @@ public partial class MainWindow : Window
 
                         var by = SplitText(str, delimiters, StringSplitOptions.RemoveEmptyEntries); // この一行をデータ定義文字で細分化する。
                         // selectedColumns were added in ascending column order, so checking only
-                        // the last entry covers every data column of this row.
-                        if (Owner.selectedColumns.Last().ColumnIndex >= by.Length)
+                        // the last entry covers every data column of this row; the label column
+                        // may lie right of them and is checked on its own.
+                        if (Owner.selectedColumnIndex >= by.Length || Owner.selectedColumns.Last().ColumnIndex >= by.Length)
                         {
                             ShowMessage(ConcatThree(Module.bw<string>(947339751), lineNumber.ToString(), Module.ca<string>(136771357)));
                             InvokeOnDispatcher(GetDispatcher(Owner), ClearAndRedraw);
@@ -493,6 +501,7 @@ public partial class MainWindow : Window
             catch (Exception er)
             {
                 ShowMessage(GetExceptionMessage(er));
+                CloseAll();
                 return;
             }
             finally

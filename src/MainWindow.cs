@@ -150,12 +150,15 @@ public partial class MainWindow : Window
 	{
 		MenuItem menuItem = sender as MenuItem;
 		this.isAllVisible = IsMenuItemChecked(menuItem);
-		// Shows only the first channel, so at least one channel must exist.
+		// Shows only the first channel, when there is one.
 		if (this.isAllVisible)
 		{
 			this.HideAllChannels(null, null);
-			this.chartControl.SetBarVisible(0, true);
-			this.channels[0].Show = true;
+			if (this.channels.Count > 0)
+			{
+				this.chartControl.SetBarVisible(0, true);
+				this.channels[0].Show = true;
+			}
 		}
 		else
 		{
@@ -281,7 +284,7 @@ public partial class MainWindow : Window
 			return;
 		}
 		string extension = GetFileExtension(chartActions.Caption);
-		if (!IsNotEqual(extension, Module.bw<string>(11532611)) && IsNotEqual(extension, Module.bv<string>(-1468319318)) && IsNotEqual(extension, ""))
+		if (IsNotEqual(extension, Module.bw<string>(11532611)) && IsNotEqual(extension, Module.bv<string>(-1468319318)) && IsNotEqual(extension, ""))
 		{
 			ReleaseViewModel();
 			ShowMessage(Module.bx<string>(-616566607));
