@@ -37,7 +37,7 @@ internal static class EncodingDetector
                 fileStream.Seek(0, SeekOrigin.Begin);
 
             if (IsUTF8Encoding(fileStream))
-                detectedEncoding = hasUtf8Bom ? new UTF8Encoding(false) : Encoding.UTF8;
+                detectedEncoding = hasUtf8Bom ? Encoding.UTF8 : new UTF8Encoding(false);
         }
         return detectedEncoding;
     }
@@ -49,13 +49,16 @@ internal static class EncodingDetector
 
         int i;
         byte[] oneByte = new byte[1];
-        fileStream.Read(oneByte, 0, 1);
         while (fileStream.Read(oneByte, 0, 1) > 0)
         { 
             // If start with 0, then it is ASCII
             byte c = oneByte[0];
             if (c < 128)
                 continue;
+
+            // A continuation byte 10xxxxxx cannot start a character.
+            if ((c & ASCII_BIT_MASK) == CONTINUATION_BYTE)
+                return false;
 
             byte b = oneByte[0];
             i = 0;

@@ -97,15 +97,16 @@ public class HttpClientHelper
         myHttpWebRequest.ContentType = "application/x-www-form-urlencoded";
 
         // A body is written only when there are parameters. {a:1, b:2} becomes "a=1&b=2". Keys and
-        // values are not URL-encoded, and ASCII turns non-ASCII characters into '?'.
+        // values are URL-encoded from UTF-8, so the ASCII body carries '&', '=', '+', '%' and
+        // non-ASCII characters intact.
         if (parameter != null && parameter.Count > 0)
         {
             foreach (var p in parameter.Keys)
             {
                 if (i > 0)
-                    sb.AppendFormat("&{0}={1}", p, parameter[p]);
+                    sb.AppendFormat("&{0}={1}", WebUtility.UrlEncode(p), WebUtility.UrlEncode(parameter[p]));
                 else
-                    sb.AppendFormat("{0}={1}", p, parameter[p]);
+                    sb.AppendFormat("{0}={1}", WebUtility.UrlEncode(p), WebUtility.UrlEncode(parameter[p]));
                 i++;
             }
 

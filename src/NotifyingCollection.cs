@@ -19,6 +19,11 @@ public class NotifyingCollection<T> : ObservableCollection<T> where T : INotifyP
         {
             this.Unsubscribe(e.OldItems);
         }
+        else if (e.Action == NotifyCollectionChangedAction.Replace)
+        {
+            this.Unsubscribe(e.OldItems);
+            this.Subscribe(e.NewItems);
+        }
         // Subscriptions change before base raises CollectionChanged, so listeners see items
         // already wired.
         base.OnCollectionChanged(e);

@@ -34,9 +34,11 @@ public class ModelTests
     [InlineData("kept", 1)]
     [InlineData("removed", 0)]
     [InlineData("cleared", 0)]
+    [InlineData("replaced", 1)]
     public void NotifyingCollection_PassesOnItemChangesOnlyWhileHeld(string fate, int raised)
     {
         var item = new ColumnMapping();
+        var replacement = new ColumnMapping();
         var collection = new NotifyingCollection<ColumnMapping> { item };
         var senders = new List<object>();
         collection.ItemPropertyChanged += (sender, e) => senders.Add(sender);
@@ -44,10 +46,15 @@ public class ModelTests
             collection.Remove(item);
         else if (fate == "cleared")
             collection.Clear();
+        else if (fate == "replaced")
+        {
+            collection[0] = replacement;
+            replacement.DataColumnAxisNum = 5;
+        }
         item.DataColumnAxisNum = 5;
         Assert.Equal(raised, senders.Count);
         if (raised == 1)
-            Assert.Same(item, senders[0]);
+            Assert.Same(fate == "replaced" ? replacement : item, senders[0]);
     }
 
     [Theory]

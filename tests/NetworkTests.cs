@@ -109,12 +109,12 @@ public class NetworkTests
     {
         using (var server = new OneRequestServer(200, Encoding.UTF8.GetBytes("温度 ok")))
         {
-            var parameters = new Dictionary<string, string> { { "a", "1" }, { "b", "x y" } };
+            var parameters = new Dictionary<string, string> { { "a", "1" }, { "b", "x y&c=1+2%" } };
             using (HttpWebResponse response = HttpClientHelper.PostFormData(server.Url, parameters))
                 Assert.Equal("温度 ok", HttpClientHelper.ReadResponseText(response));
             var received = server.Received();
             Assert.Equal("POST", received.Item1.HttpMethod);
-            Assert.Equal("a=1&b=x y", Encoding.ASCII.GetString(received.Item2));
+            Assert.Equal("a=1&b=x+y%26c%3D1%2B2%25", Encoding.ASCII.GetString(received.Item2));
         }
     }
 
