@@ -35,7 +35,7 @@ public partial class ChartControl : Control {
             {
                 return "";
             }
-            if (isEnabled && pendingUpdates >= MaxCacheSize)
+            if (limitDataCache && pendingUpdates >= MaxCacheSize)
             {
                 ClearBarStates();
             }

@@ -27,16 +27,16 @@ public partial class ChartControl : Control
          }
       }
 
-      if (ShowAxisLabels)
+      if (showLeftHead)
       {
-         DrawText(b, Module.bv<string>(487083359), CreateFont(Module.bz<string>(-276992913), 13f, GraphicsUnit.Pixel), CreateBrush(TextColor), new Point(5, ContentTop - 30));
-         if (ReverseOrder)
+         DrawText(b, Module.bv<string>(487083359), CreateFont(Module.bz<string>(-276992913), 13f, GraphicsUnit.Pixel), CreateBrush(rowHeaderColor), new Point(5, ContentTop - 30));
+         if (showHorizontalScrollBar)
          {
-            DrawText(b, Module.bv<string>(1133616334), CreateFont(Module.bv<string>(2010912838), 13f, GraphicsUnit.Pixel), CreateBrush(TextColor), new Point(5, height - BottomMargin + FooterHeight - 11));
+            DrawText(b, Module.bv<string>(1133616334), CreateFont(Module.bv<string>(2010912838), 13f, GraphicsUnit.Pixel), CreateBrush(rowHeaderColor), new Point(5, height - BottomMargin + FooterHeight - 11));
          }
       }
 
-      Pen borderPen = CreatePenFromColor(BarColor);
+      Pen borderPen = CreatePenFromColor(rowHeaderLineColor);
       try
       {
          DrawLineCoords(b, borderPen, ContentLeft, height - BottomMargin + FooterHeight, width, height - BottomMargin + FooterHeight);
@@ -61,7 +61,7 @@ public partial class ChartControl : Control
          }
       }
 
-      Pen accentPen = CreatePenFromColor(AccentColor);
+      Pen accentPen = CreatePenFromColor(rowHeaderSegmentColor);
       try
       {
          int axisHeight = (height - ContentTop - BottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
@@ -71,7 +71,7 @@ public partial class ChartControl : Control
          for (int index = 0; index < Axes.Count; index++)
          {
             int top = ContentTop + index * axisHeight + index * 8;
-            if (ShowAxisLabels && IsStacked)
+            if (showLeftHead && showYLabels)
             {
                Limits2 axis = Axes[index];
                // The first decrement brings value onto a multiple of Seed. For example, Count 23
@@ -113,13 +113,13 @@ public partial class ChartControl : Control
                      y = (int)(top + (long)CeilingValue((double)(((double)axis.UpperLimit - value) / (axis.UpperLimit - axis.LowerLimit) * (axisHeight - 1))));
                      if (y >= 0 && y <= 100000)
                      {
-                        if (!IsHighlighted)
+                        if (!showGrid)
                         {
                            DrawLineCoords(b, accentPen, axisX, y, axisX - 5, y);
                         }
                         // Padding to DigitCount right-aligns the labels. The y offset centres the
                         // text on the tick.
-                        using (SolidBrush labelBrush = CreateBrush(TextColor))
+                        using (SolidBrush labelBrush = CreateBrush(rowHeaderColor))
                         {
                            DrawTextFormatted(b, PadLeftWith(value.ToString(), DigitCount, ' '), GetControlFont(this), labelBrush, new Point(7, y - GetFontHeight(GetControlFont(this)) / 2 + 2), GetTypographicFormat());
                         }
@@ -131,9 +131,9 @@ public partial class ChartControl : Control
 
             if (index < Axes.Count - 1)
             {
-               // Alpha 55 makes the separator a faint tint of BarColor. The footer below uses the
+               // Alpha 55 makes the separator a faint tint of rowHeaderLineColor. The footer below uses the
                // same tint.
-               SolidBrush separator = CreateBrush(Color.FromArgb(55, (int)BarColor.R, (int)BarColor.G, (int)BarColor.B));
+               SolidBrush separator = CreateBrush(Color.FromArgb(55, (int)rowHeaderLineColor.R, (int)rowHeaderLineColor.G, (int)rowHeaderLineColor.B));
                try
                {
                   FillRect(b, separator, new Rectangle(axisX, top + axisHeight, width, 8));
@@ -148,7 +148,7 @@ public partial class ChartControl : Control
             }
          }
 
-         SolidBrush footer = CreateBrush(Color.FromArgb(55, (int)BarColor.R, (int)BarColor.G, (int)BarColor.B));
+         SolidBrush footer = CreateBrush(Color.FromArgb(55, (int)rowHeaderLineColor.R, (int)rowHeaderLineColor.G, (int)rowHeaderLineColor.B));
          try
          {
             FillRect(b, footer, new Rectangle(axisX, height - BottomMargin, width, FooterHeight));
@@ -161,7 +161,7 @@ public partial class ChartControl : Control
             }
          }
 
-         if (ShowLegend && ChannelCount == 1)
+         if (showXLabels && ChannelCount == 1)
          {
             // The count is rounded up, so a partial last column still gets a tick. For example,
             // 250 px at ColumnWidth 100 gives ticks at 0, 100 and 200.
@@ -172,11 +172,11 @@ public partial class ChartControl : Control
          }
 
          int x = 0;
-         DrawText(b, Module.bz<string>(1701486128), GetControlFont(this), CreateBrush(TextColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
+         DrawText(b, Module.bz<string>(1701486128), GetControlFont(this), CreateBrush(rowHeaderColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
          // x advances by the measured size of each piece, so the next text follows it.
          x += MeasureTextHeight(Module.bz<string>(1701486128), GetControlFont(this));
 
-         Color color = TextColor;
+         Color color = rowHeaderColor;
          Font font = GetControlFont(this);
          int textY = height - BottomMargin + FooterHeight + 10;
          // Any interval above 1 is shown in red, in a bold font 5 px larger and raised 5 px.
@@ -188,11 +188,11 @@ public partial class ChartControl : Control
          }
          DrawText(b, ItemInterval.ToString(), font, CreateBrush(color), new Point(ContentLeft + x, textY));
          x += MeasureTextHeight(ItemInterval.ToString(), font);
-         DrawText(b, Module.bz<string>(201766325), GetControlFont(this), CreateBrush(TextColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
+         DrawText(b, Module.bz<string>(201766325), GetControlFont(this), CreateBrush(rowHeaderColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
          x += MeasureTextHeight(Module.bv<string>(-2099048541), GetControlFont(this));
-         DrawText(b, Module.ca<string>(736997081), GetControlFont(this), CreateBrush(TextColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
+         DrawText(b, Module.ca<string>(736997081), GetControlFont(this), CreateBrush(rowHeaderColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
 
-         color = TextColor;
+         color = rowHeaderColor;
          font = GetControlFont(this);
          textY = height - BottomMargin + FooterHeight + 10;
          if (LabelStep > 1)
@@ -228,7 +228,7 @@ public partial class ChartControl : Control
    protected virtual void DrawScrollBar(Graphics b)
    {
       int overflow;
-      SolidBrush brush = CreateBrush(ScrollTrackColor);
+      SolidBrush brush = CreateBrush(scrollBackColor);
       try
       {
          // The bounds are rebuilt on every paint. Only Y and height are fixed here.
@@ -281,7 +281,7 @@ public partial class ChartControl : Control
             ThumbBounds.X = 0;
          }
 
-         SetBrushColor(brush, ScrollThumbColor2);
+         SetBrushColor(brush, scrollThumbColor);
          FillRect(b, brush, ThumbBounds);
       }
       finally
@@ -338,7 +338,7 @@ public partial class ChartControl : Control
    {
       add
       {
-         LabelSelectedHandler current = scrollState;
+         LabelSelectedHandler current = seriesAdded;
          LabelSelectedHandler previous;
          // This is a lock-free add. The loop retries when another thread replaced the handler
          // between the read and the swap.
@@ -346,19 +346,19 @@ public partial class ChartControl : Control
          {
             previous = current;
             LabelSelectedHandler combined = (LabelSelectedHandler)CombineDelegates(previous, value);
-            current = Interlocked.CompareExchange(ref scrollState, combined, previous);
+            current = Interlocked.CompareExchange(ref seriesAdded, combined, previous);
          }
          while ((object)current != (object)previous);
       }
       remove
       {
-         LabelSelectedHandler current = scrollState;
+         LabelSelectedHandler current = seriesAdded;
          LabelSelectedHandler previous;
          do
          {
             previous = current;
             LabelSelectedHandler remaining = (LabelSelectedHandler)RemoveDelegate(previous, value);
-            current = Interlocked.CompareExchange(ref scrollState, remaining, previous);
+            current = Interlocked.CompareExchange(ref seriesAdded, remaining, previous);
          }
          while ((object)current != (object)previous);
       }
@@ -392,37 +392,37 @@ public partial class ChartControl : Control
       series.Index = by;
       SeriesList.Add(series);
       position = SeriesList.Count - 1;
-      if (scrollState != null)
+      if (seriesAdded != null)
       {
          // The event receives the caller's b, not any substituted label.
          ItemRemovedEventArgs args = new ItemRemovedEventArgs(b, d, position);
-         scrollState.Invoke(this, args);
+         seriesAdded.Invoke(this, args);
       }
    }
 
-   public event ItemRemovedHandler LayoutChanged
+   public event ItemRemovedHandler SeriesRemoved
    {
       add
       {
-         ItemRemovedHandler current = itemRemoved;
+         ItemRemovedHandler current = seriesRemoved;
          ItemRemovedHandler previous;
          do
          {
             previous = current;
             ItemRemovedHandler combined = (ItemRemovedHandler)CombineDelegates(previous, value);
-            current = Interlocked.CompareExchange(ref itemRemoved, combined, previous);
+            current = Interlocked.CompareExchange(ref seriesRemoved, combined, previous);
          }
          while ((object)current != (object)previous);
       }
       remove
       {
-         ItemRemovedHandler current = itemRemoved;
+         ItemRemovedHandler current = seriesRemoved;
          ItemRemovedHandler previous;
          do
          {
             previous = current;
             ItemRemovedHandler remaining = (ItemRemovedHandler)RemoveDelegate(previous, value);
-            current = Interlocked.CompareExchange(ref itemRemoved, remaining, previous);
+            current = Interlocked.CompareExchange(ref seriesRemoved, remaining, previous);
          }
          while ((object)current != (object)previous);
       }

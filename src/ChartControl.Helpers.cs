@@ -189,7 +189,7 @@ public partial class ChartControl : Control
 
 	private void RaiseAxisTooMuch()
 	{
-		CurrentHit.Invoke(this, ChartControl.AxisEvent.AxisTooMuch);
+		dataChanged.Invoke(this, ChartControl.AxisEvent.AxisTooMuch);
 	}
 
 	/// <summary>

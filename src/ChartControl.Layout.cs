@@ -21,25 +21,25 @@ public partial class ChartControl : Control
 		showValuesOnHover = true;
 		allowRightClickCut = true;
 		maxCacheSize = int.MaxValue;
-		isWrapped = true;
-		ShowAxisLabels = true;
-		isCompact = true;
-		ReverseOrder = true;
-		IsStacked = true;
-		ShowLegend = true;
-		IsHighlighted = true;
+		showTopHead = true;
+		showLeftHead = true;
+		showBottomHead = true;
+		showHorizontalScrollBar = true;
+		showYLabels = true;
+		showXLabels = true;
+		showGrid = true;
 		allowHorizontalPan = true;
 		allowVerticalPan = true;
 		allowHorizontalZoom = true;
 		allowVerticalZoom = true;
 		allowCtrlAFit = true;
 		scrollThumbHighlightColor = Color.LightGray;
-		ScrollThumbColor2 = Color.Gray;
-		ScrollTrackColor = Color.Transparent;
+		scrollThumbColor = Color.Gray;
+		scrollBackColor = Color.Transparent;
 		headBackColor = Color.Black;
-		TextColor = Color.White;
-		BarColor = Color.FromArgb(163, 72, 165);
-		AccentColor = Color.FromArgb(115, 191, 250);
+		rowHeaderColor = Color.White;
+		rowHeaderLineColor = Color.FromArgb(163, 72, 165);
+		rowHeaderSegmentColor = Color.FromArgb(115, 191, 250);
 		plotBackColor = Color.Black;
 		plotForeColor = Color.White;
 		gridColor = Color.FromArgb(126, 126, 126);
@@ -81,11 +81,11 @@ public partial class ChartControl : Control
 			// The layout is computed under the lock on this, the one OnResize takes. Callers that
 			// hold syncLock took it first, so the order stays syncLock, then this.
 			EnterLock(this, ref lockTaken);
-			ContentTop = isWrapped ? headHeight : 0;
-			ContentLeft = ShowAxisLabels ? headWidth : 0;
+			ContentTop = showTopHead ? headHeight : 0;
+			ContentLeft = showLeftHead ? headWidth : 0;
 			// The scroll strip is FooterHeight high; DrawChart writes the bottom text from 10 px
 			// below it, in a line up to 5 px larger than the font.
-			BottomMargin = (ReverseOrder ? FooterHeight : 0) + (isCompact ? 2 * DefaultMargin : 0);
+			BottomMargin = (showHorizontalScrollBar ? FooterHeight : 0) + (showBottomHead ? 2 * DefaultMargin : 0);
 			ContentWidth = GetWidth(this) - ContentLeft;
 
 			int rowHeight = (GetHeight(this) - ContentTop - BottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
@@ -191,7 +191,7 @@ public partial class ChartControl : Control
 			}
 
 			g.SetClip(row);
-			if (IsHighlighted)
+			if (showGrid)
 			{
 				Pen gridPen = CreatePen(gridColor, 1f);
 				try
@@ -253,10 +253,10 @@ public partial class ChartControl : Control
 			g.ResetClip();
 		}
 
-		SolidBrush textBrush = CreateBrush(TextColor);
+		SolidBrush textBrush = CreateBrush(rowHeaderColor);
 		try
 		{
-			if (isWrapped)
+			if (showTopHead)
 			{
 				SolidBrush head = CreateBrush(headBackColor);
 				try
@@ -286,7 +286,7 @@ public partial class ChartControl : Control
 
 			// Beside each x tick DrawChart draws, on the line of its x-axis title: the item at that
 			// tick, as a sample index like the value box gives it, or its input label.
-			if (ShowLegend && ChannelCount == 1)
+			if (showXLabels && ChannelCount == 1)
 			{
 				for (int tick = 0; tick < (int)CeilingValue((double)(width - ContentLeft) / (double)ColumnWidth); tick++)
 				{
@@ -297,7 +297,7 @@ public partial class ChartControl : Control
 					}
 					int sample = LabelStep == 1 ? item : 2 * LabelStep * (item / 2);
 					string text = sample.ToString();
-					if (IsReversed)
+					if (useInputAsXAxis)
 					{
 						if (sample >= Labels.Count)
 						{
@@ -335,7 +335,7 @@ public partial class ChartControl : Control
 	/// </summary>
 	private void PaintOverlay(Graphics g)
 	{
-		if (ReverseOrder)
+		if (showHorizontalScrollBar)
 		{
 			DrawScrollBar(g);
 			if (IsHovering)
@@ -371,7 +371,7 @@ public partial class ChartControl : Control
 			Rectangle plot = new Rectangle(ContentLeft, ContentTop, GetWidth(this) - ContentLeft, GetHeight(this) - ContentTop - BottomMargin);
 			HasData = ItemCount > 0L && plot.Contains(location);
 			// ThumbBounds is only where the thumb is while the scroll strip is shown.
-			IsHovering = ReverseOrder && ThumbBounds.Contains(location);
+			IsHovering = showHorizontalScrollBar && ThumbBounds.Contains(location);
 			ArrangeItems(false);
 		}
 		else if (GetMouseButton(b) == MouseButtons.Left)

@@ -28,9 +28,9 @@ public partial class ChartControl : Control
 			this.MinValue = 0;
 			this.Labels.Clear();
 		}
-		if (this.itemRemoved != null)
+		if (this.seriesRemoved != null)
 		{
-			this.itemRemoved(this, args);
+			this.seriesRemoved(this, args);
 		}
 	}
 
@@ -38,7 +38,7 @@ public partial class ChartControl : Control
 	{
 		add
 		{
-			ChartControl.PanState current = this.panState;
+			ChartControl.PanState current = this.viewChanged;
 			ChartControl.PanState original;
 			// Lock-free add: if another thread swaps the delegate between the read and
 			// CompareExchange, retry with the new value so no handler is lost.
@@ -46,20 +46,20 @@ public partial class ChartControl : Control
 			{
 				original = current;
 				ChartControl.PanState combined = (ChartControl.PanState)CombineDelegates(original, value);
-				current = Interlocked.CompareExchange<ChartControl.PanState>(ref this.panState, combined, original);
+				current = Interlocked.CompareExchange<ChartControl.PanState>(ref this.viewChanged, combined, original);
 			}
 			while ((object)current != (object)original);
 		}
 		remove
 		{
 			// Same retry loop as add, so a concurrent add and remove cannot overwrite each other.
-			ChartControl.PanState current = this.panState;
+			ChartControl.PanState current = this.viewChanged;
 			ChartControl.PanState original;
 			do
 			{
 				original = current;
 				ChartControl.PanState reduced = (ChartControl.PanState)RemoveDelegate(original, value);
-				current = Interlocked.CompareExchange<ChartControl.PanState>(ref this.panState, reduced, original);
+				current = Interlocked.CompareExchange<ChartControl.PanState>(ref this.viewChanged, reduced, original);
 			}
 			while ((object)current != (object)original);
 		}
@@ -70,9 +70,9 @@ public partial class ChartControl : Control
 		this.SeriesList.Clear();
 		// Raised after the series are cleared but before the counters reset, so handlers see an
 		// empty SeriesList with the old scroll and count values.
-		if (this.panState != null)
+		if (this.viewChanged != null)
 		{
-			this.panState(this);
+			this.viewChanged(this);
 		}
 		this.elapsedTicks = 0L;
 		this.ItemCount = 0L;

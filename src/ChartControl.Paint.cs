@@ -36,7 +36,7 @@ public partial class ChartControl : Control
                 // it changes.
                 ComputeBarBounds();
                 ArrangeItems(false);
-                if (CurrentHit != null)
+                if (dataChanged != null)
                 {
                     // Listeners are notified on a separate thread, so they do not run inside this
                     // paint pass.
@@ -97,7 +97,7 @@ public partial class ChartControl : Control
             return;
         }
 
-        Annotations.Add(new Annotation(Module.bv<string>(2008937369), false, TextColor, false));
+        Annotations.Add(new Annotation(Module.bv<string>(2008937369), false, rowHeaderColor, false));
         // Widths are counted in encoded bytes, not pixels. They are converted to pixels at the
         // end.
         TextWidth = ToBytes(GetDefaultEncoding(), Annotations[0].Text).Length;
@@ -147,13 +147,13 @@ public partial class ChartControl : Control
             }
         }
 
-        Annotations.Add(new Annotation(Module.ca<string>(-1476031650), false, TextColor, false));
+        Annotations.Add(new Annotation(Module.ca<string>(-1476031650), false, rowHeaderColor, false));
         if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 1].Text).Length)
         {
             TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 1].Text).Length;
         }
 
-        Annotations.Add(new Annotation(Module.bx<string>(1915615080), false, TextColor, false));
+        Annotations.Add(new Annotation(Module.bx<string>(1915615080), false, rowHeaderColor, false));
         if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 2].Text).Length)
         {
             TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 2].Text).Length;
@@ -164,7 +164,7 @@ public partial class ChartControl : Control
 
         if (LabelStep == 1)
         {
-            if (!IsReversed)
+            if (!useInputAsXAxis)
             {
                 labelText = LabelIndex.ToString();
             }
@@ -177,7 +177,7 @@ public partial class ChartControl : Control
                 return;
             }
 
-            Annotations.Add(new Annotation(ConcatTwo(Module.bv<string>(-392188614), labelText), false, TextColor, false));
+            Annotations.Add(new Annotation(ConcatTwo(Module.bv<string>(-392188614), labelText), false, rowHeaderColor, false));
             if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 3].Text).Length)
             {
                 TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 3].Text).Length;
@@ -191,7 +191,7 @@ public partial class ChartControl : Control
             int firstLabel = labelSpan * (LabelIndex / 2);
             int lastLabel = firstLabel + labelSpan - 1;
 
-            if (!IsReversed)
+            if (!useInputAsXAxis)
             {
                 labelText = firstLabel.ToString();
                 rangeText = ConcatTwo(Module.bz<string>(-1572520603), lastLabel.ToString());
@@ -210,13 +210,13 @@ public partial class ChartControl : Control
                 rangeText = ConcatAll(new string[] { Module.ca<string>(-247967649), Labels[lastLabel], Module.bz<string>(328650503), lastLabel.ToString(), Module.ca<string>(1265393899) });
             }
 
-            Annotations.Add(new Annotation(ConcatTwo(Module.bv<string>(-392188614), labelText), false, TextColor, false));
+            Annotations.Add(new Annotation(ConcatTwo(Module.bv<string>(-392188614), labelText), false, rowHeaderColor, false));
             if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 3].Text).Length)
             {
                 TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 3].Text).Length;
             }
 
-            Annotations.Add(new Annotation(rangeText, false, TextColor, false));
+            Annotations.Add(new Annotation(rangeText, false, rowHeaderColor, false));
             if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 4].Text).Length)
             {
                 TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 4].Text).Length;

@@ -10,7 +10,7 @@ public partial class ChartControl : Control
 {
 	private System.Threading.Timer refreshTimer;
 
-	private AxisEventHandler CurrentHit;
+	private AxisEventHandler dataChanged;
 
 	private ulong lastSyncVersion;
 
@@ -38,23 +38,23 @@ public partial class ChartControl : Control
 
 	private bool autoFitY;
 
-	private bool isEnabled;
+	private bool limitDataCache;
 
 	private int maxCacheSize;
 
-	private bool IsReversed;
+	private bool useInputAsXAxis;
 
-	private bool isWrapped;
+	private bool showTopHead;
 
-	private bool ShowAxisLabels;
+	private bool showLeftHead;
 
-	private bool isCompact;
+	private bool showBottomHead;
 
-	private bool ReverseOrder;
+	private bool showHorizontalScrollBar;
 
-	private bool IsStacked;
+	private bool showYLabels;
 
-	private bool ShowLegend;
+	private bool showXLabels;
 
 	private bool allowHorizontalPan;
 
@@ -68,23 +68,23 @@ public partial class ChartControl : Control
 
 	private Color scrollThumbHighlightColor;
 
-	private Color ScrollThumbColor2;
+	private Color scrollThumbColor;
 
-	private Color ScrollTrackColor;
+	private Color scrollBackColor;
 
 	private Color headBackColor;
 
-	private Color TextColor;
+	private Color rowHeaderColor;
 
-	private Color BarColor;
+	private Color rowHeaderLineColor;
 
-	private Color AccentColor;
+	private Color rowHeaderSegmentColor;
 
 	private Color plotBackColor;
 
 	private Color plotForeColor;
 
-	private bool IsHighlighted;
+	private bool showGrid;
 
 	private Color gridColor;
 
@@ -188,11 +188,11 @@ public partial class ChartControl : Control
 
 	private bool isDirty;
 
-	private LabelSelectedHandler scrollState;
+	private LabelSelectedHandler seriesAdded;
 
-	private ItemRemovedHandler itemRemoved;
+	private ItemRemovedHandler seriesRemoved;
 
-	private PanState panState;
+	private PanState viewChanged;
 
 	private ulong processedCount;
 
@@ -205,15 +205,15 @@ public partial class ChartControl : Control
 		add
 		{
 			AxisEventHandler eventHandler = null;
-			AxisEventHandler eventHandler2 = CurrentHit;
+			AxisEventHandler eventHandler2 = dataChanged;
 			// Lock-free add: a new combined delegate is built from the handler list as it was
-			// read, and it is stored only if CurrentHit still holds that same list. If another
+			// read, and it is stored only if dataChanged still holds that same list. If another
 			// thread changed it in between, the loop retries with the list it found.
 			while (true)
 			{
 				eventHandler = eventHandler2;
 				AxisEventHandler obj = (AxisEventHandler)CombineDelegates(eventHandler, value);
-				AxisEventHandler eventHandler3 = System.Threading.Interlocked.CompareExchange(ref CurrentHit, obj, eventHandler);
+				AxisEventHandler eventHandler3 = System.Threading.Interlocked.CompareExchange(ref dataChanged, obj, eventHandler);
 				if ((object)eventHandler3 == eventHandler)
 				{
 					break;
@@ -224,14 +224,14 @@ public partial class ChartControl : Control
 		remove
 		{
 			AxisEventHandler eventHandler = null;
-			AxisEventHandler eventHandler2 = CurrentHit;
+			AxisEventHandler eventHandler2 = dataChanged;
 			// Same retry loop as add. Removing a handler that is not in the list leaves the list
 			// as it is.
 			while (true)
 			{
 				eventHandler = eventHandler2;
 				AxisEventHandler obj = (AxisEventHandler)RemoveDelegate(eventHandler, value);
-				AxisEventHandler eventHandler3 = System.Threading.Interlocked.CompareExchange(ref CurrentHit, obj, eventHandler);
+				AxisEventHandler eventHandler3 = System.Threading.Interlocked.CompareExchange(ref dataChanged, obj, eventHandler);
 				if ((object)eventHandler3 == eventHandler)
 				{
 					break;
@@ -455,11 +455,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return isEnabled;
+			return limitDataCache;
 		}
 		set
 		{
-			isEnabled = value;
+			limitDataCache = value;
 		}
 	}
 
@@ -489,11 +489,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return IsReversed;
+			return useInputAsXAxis;
 		}
 		set
 		{
-			IsReversed = value;
+			useInputAsXAxis = value;
 		}
 	}
 
@@ -508,11 +508,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return isWrapped;
+			return showTopHead;
 		}
 		set
 		{
-			isWrapped = value;
+			showTopHead = value;
 			ArrangeItems(false);
 		}
 	}
@@ -524,11 +524,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return ShowAxisLabels;
+			return showLeftHead;
 		}
 		set
 		{
-			ShowAxisLabels = value;
+			showLeftHead = value;
 			ArrangeItems(false);
 		}
 	}
@@ -540,11 +540,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return isCompact;
+			return showBottomHead;
 		}
 		set
 		{
-			isCompact = value;
+			showBottomHead = value;
 			ArrangeItems(false);
 		}
 	}
@@ -556,11 +556,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return ReverseOrder;
+			return showHorizontalScrollBar;
 		}
 		set
 		{
-			ReverseOrder = value;
+			showHorizontalScrollBar = value;
 			ArrangeItems(false);
 		}
 	}
@@ -572,11 +572,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return IsStacked;
+			return showYLabels;
 		}
 		set
 		{
-			IsStacked = value;
+			showYLabels = value;
 			ArrangeItems(false);
 		}
 	}
@@ -588,11 +588,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return ShowLegend;
+			return showXLabels;
 		}
 		set
 		{
-			ShowLegend = value;
+			showXLabels = value;
 			ArrangeItems(false);
 		}
 	}
@@ -698,11 +698,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return ScrollThumbColor2;
+			return scrollThumbColor;
 		}
 		set
 		{
-			ScrollThumbColor2 = value;
+			scrollThumbColor = value;
 		}
 	}
 
@@ -713,11 +713,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return ScrollTrackColor;
+			return scrollBackColor;
 		}
 		set
 		{
-			ScrollTrackColor = value;
+			scrollBackColor = value;
 		}
 	}
 
@@ -743,11 +743,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return TextColor;
+			return rowHeaderColor;
 		}
 		set
 		{
-			TextColor = value;
+			rowHeaderColor = value;
 		}
 	}
 
@@ -758,11 +758,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return BarColor;
+			return rowHeaderLineColor;
 		}
 		set
 		{
-			BarColor = value;
+			rowHeaderLineColor = value;
 		}
 	}
 
@@ -773,11 +773,11 @@ public partial class ChartControl : Control
 	{
 		get
 		{
-			return AccentColor;
+			return rowHeaderSegmentColor;
 		}
 		set
 		{
-			AccentColor = value;
+			rowHeaderSegmentColor = value;
 		}
 	}
 
@@ -819,11 +819,11 @@ public partial class ChartControl : Control
 		// The grid flag is also a layout setting, so changing it calls ArrangeItems.
 		get
 		{
-			return IsHighlighted;
+			return showGrid;
 		}
 		set
 		{
-			IsHighlighted = value;
+			showGrid = value;
 			ArrangeItems(false);
 		}
 	}

@@ -348,7 +348,7 @@ public class ChartControlTests
         var c = Filled(50, 1, i => i, i => -i);
         string removed = null;
         int views = 0;
-        c.LayoutChanged += (s, e) => removed = e.Text;
+        c.SeriesRemoved += (s, e) => removed = e.Text;
         c.RemoveItemAt(0);
         Assert.Equal("series number 0", removed);
         Assert.Equal(50, c.Labels.Count);
