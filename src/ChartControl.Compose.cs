@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 public partial class ChartControl : Control {
-    public string Compose(List<double> b, string d = null)
+    public string AddSample(List<double> values, string label = null)
     {
         ChartControl e = this;
         object lockObject = syncLock;
@@ -16,14 +16,14 @@ public partial class ChartControl : Control {
             // in the reset methods, since clearing or rebuilding the series takes syncLock.
             EnterLock(lockObject, ref syncLockTaken);
             EnterLock(e, ref lockTaken);
-            if (b.Count == 0)
+            if (values.Count == 0)
             {
                 // An empty string is returned both on success and when input is ignored here or
                 // while closed, so callers cannot tell these apart by the result.
                 return "";
             }
             // The values in b match SeriesList by index, one per series.
-            if (b.Count != SeriesList.Count)
+            if (values.Count != SeriesList.Count)
             {
                 return "Dimension error B and Out_Data.Count!";
             }
@@ -35,36 +35,36 @@ public partial class ChartControl : Control {
             {
                 return "";
             }
-            if (limitDataCache && pendingUpdates >= MaxCacheSize)
+            if (limitDataCache && sampleCount >= MaxCacheSize)
             {
-                ClearBarStates();
+                ClearSamples();
             }
             // Zero pending updates means this is the first sample, so both bounds start from it.
-            if (pendingUpdates == 0L)
+            if (sampleCount == 0L)
             {
                 for (int n = 0; n < SeriesList.Count; n++)
                 {
-                    SeriesList[n].Minimum = b[n];
-                    SeriesList[n].Maximum = b[n];
+                    SeriesList[n].Minimum = values[n];
+                    SeriesList[n].Maximum = values[n];
                 }
             }
             else
             {
                 for (int n = 0; n < SeriesList.Count; n++)
                 {
-                    if (SeriesList[n].Minimum < b[n])
+                    if (SeriesList[n].Minimum < values[n])
                     {
-                        SeriesList[n].Minimum = b[n];
+                        SeriesList[n].Minimum = values[n];
                     }
-                    if (SeriesList[n].Maximum > b[n])
+                    if (SeriesList[n].Maximum > values[n])
                     {
-                        SeriesList[n].Maximum = b[n];
+                        SeriesList[n].Maximum = values[n];
                     }
                 }
             }
             if (autoFitY)
             {
-                ComputeBarBounds();
+                FitAxesToData();
             }
             int num = SeriesList.Count;
             // Each group of 2 * LabelStep buffered samples becomes two points. For example,
@@ -72,17 +72,17 @@ public partial class ChartControl : Control {
             int num2 = 2 * LabelStep;
             for (int i = 0; i < num; i++)
             {
-                SeriesList[i].XOffsets.Add(b[i]);
+                SeriesList[i].XOffsets.Add(values[i]);
             }
             // d may be null. One label is added per sample, so Labels stays aligned with XOffsets.
-            Labels.Add(d);
-            pendingUpdates = SeriesList[0].XOffsets.Count;
+            Labels.Add(label);
+            sampleCount = SeriesList[0].XOffsets.Count;
             if (LabelStep != 1)
             {
                 num2 = 2 * LabelStep;
                 for (int j = 0; j < num; j++)
                 {
-                    SeriesList[j].YOffsets.Add(b[j]);
+                    SeriesList[j].YOffsets.Add(values[j]);
                 }
                 int count = SeriesList[0].YOffsets.Count;
                 double num3 = 0d;
@@ -94,7 +94,7 @@ public partial class ChartControl : Control {
                     // count / num2 is the number of full groups, and each adds two points. If
                     // those points would pass ContentWidth, the layout is recalculated and the
                     // buffer is kept.
-                    if (autoFitX && (int)(MaxValue + 2 * (count / num2)) > ContentWidth)
+                    if (autoFitX && (int)(ScrollMaximum + 2 * (count / num2)) > ContentWidth)
                     {
                         RecalculateLayout(true);
                     }
@@ -142,8 +142,8 @@ public partial class ChartControl : Control {
                         }
                     }
                     ItemCount = SeriesList[0].YCoordinates.Count;
-                    // For example, 4 items at ItemInterval 5 give MaxValue (4 - 1) * 5 + 1 = 16.
-                    MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+                    // For example, 4 items at ItemInterval 5 give ScrollMaximum (4 - 1) * 5 + 1 = 16.
+                    ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
                     UpdateScrollOffset(2);
                 }
             }
@@ -158,10 +158,10 @@ public partial class ChartControl : Control {
                 {
                     for (int k = 0; k < num; k++)
                     {
-                        SeriesList[k].YCoordinates.Add(b[k]);
+                        SeriesList[k].YCoordinates.Add(values[k]);
                     }
                     ItemCount = SeriesList[0].YCoordinates.Count;
-                    MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+                    ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
                     UpdateScrollOffset(1);
                 }
             }

@@ -174,7 +174,7 @@ public partial class ChartControl : Control
          int x = 0;
          DrawText(b, Module.bz<string>(1701486128), GetControlFont(this), CreateBrush(rowHeaderColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
          // x advances by the measured size of each piece, so the next text follows it.
-         x += MeasureTextHeight(Module.bz<string>(1701486128), GetControlFont(this));
+         x += MeasureTextWidth(Module.bz<string>(1701486128), GetControlFont(this));
 
          Color color = rowHeaderColor;
          Font font = GetControlFont(this);
@@ -187,9 +187,9 @@ public partial class ChartControl : Control
             textY = height - BottomMargin + FooterHeight + 5;
          }
          DrawText(b, ItemInterval.ToString(), font, CreateBrush(color), new Point(ContentLeft + x, textY));
-         x += MeasureTextHeight(ItemInterval.ToString(), font);
+         x += MeasureTextWidth(ItemInterval.ToString(), font);
          DrawText(b, Module.bz<string>(201766325), GetControlFont(this), CreateBrush(rowHeaderColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
-         x += MeasureTextHeight(Module.bv<string>(-2099048541), GetControlFont(this));
+         x += MeasureTextWidth(Module.bv<string>(-2099048541), GetControlFont(this));
          DrawText(b, Module.ca<string>(736997081), GetControlFont(this), CreateBrush(rowHeaderColor), new Point(ContentLeft + x, height - BottomMargin + FooterHeight + 10));
 
          color = rowHeaderColor;
@@ -201,7 +201,7 @@ public partial class ChartControl : Control
             font = CreateFontFromFamily(GetFontFamily(font), GetFontSize(font) + 5f, FontStyle.Bold, GraphicsUnit.Pixel);
             textY = height - BottomMargin + FooterHeight + 5;
          }
-         x += MeasureTextHeight(Module.bw<string>(647753457), GetControlFont(this));
+         x += MeasureTextWidth(Module.bw<string>(647753457), GetControlFont(this));
 
          string text;
          if (LabelStep == 1)
@@ -234,26 +234,26 @@ public partial class ChartControl : Control
          // The bounds are rebuilt on every paint. Only Y and height are fixed here.
          ThumbBounds = new Rectangle(ContentLeft, GetHeight(this) - BottomMargin, 0, FooterHeight);
 
-         // When the offset plus the visible width pass MaxValue, the excess widens the range, so
+         // When the offset plus the visible width pass ScrollMaximum, the excess widens the range, so
          // the thumb shrinks instead of running past the track.
-         if (ScrollOffset + ContentWidth > MaxValue)
+         if (ScrollOffset + ContentWidth > ScrollMaximum)
          {
-            overflow = (int)(ScrollOffset + ContentWidth - MaxValue);
+            overflow = (int)(ScrollOffset + ContentWidth - ScrollMaximum);
          }
          else
          {
             overflow = 0;
          }
 
-         if (MaxValue == 0L)
+         if (ScrollMaximum == 0L)
          {
             ThumbBounds.Width = 0;
          }
          else
          {
             // The thumb width is ContentWidth squared over the scroll range. For example,
-            // ContentWidth 200 and MaxValue 1000 give 40.
-            ThumbBounds.Width = (int)((double)ContentWidth / (double)(MaxValue + overflow) * ContentWidth);
+            // ContentWidth 200 and ScrollMaximum 1000 give 40.
+            ThumbBounds.Width = (int)((double)ContentWidth / (double)(ScrollMaximum + overflow) * ContentWidth);
             // If the whole range fits, the width is 0 and no thumb is painted.
             if (ThumbBounds.Width >= ContentWidth)
             {
@@ -265,7 +265,7 @@ public partial class ChartControl : Control
             }
          }
 
-         if (MaxValue - MinValue == 0L)
+         if (ScrollMaximum - ScrollMinimum == 0L)
          {
             ThumbBounds.X = 0;
          }
@@ -273,7 +273,7 @@ public partial class ChartControl : Control
          {
             // The thumb position is ScrollOffset's share of the range, applied to the free track
             // length and shifted past ContentLeft.
-            ThumbBounds.X = (int)CeilingValue((double)ScrollOffset / (double)(MaxValue - MinValue) * (ContentWidth - ThumbBounds.Width)) + ContentLeft;
+            ThumbBounds.X = (int)CeilingValue((double)ScrollOffset / (double)(ScrollMaximum - ScrollMinimum) * (ContentWidth - ThumbBounds.Width)) + ContentLeft;
          }
 
          if (ThumbBounds.X < 0)
@@ -293,26 +293,26 @@ public partial class ChartControl : Control
       }
    }
 
-   public virtual void UpdateLayout(int b)
+   public virtual void ScrollToPointer(int x)
    {
       int offset;
       // Before a drag starts, the thumb is centred on the pointer. During a drag, the grab point
       // DragOffsetX is kept under the pointer.
-      if (!IsDragStarted)
+      if (!IsThumbGrabbed)
       {
-         offset = b - ContentLeft - ThumbBounds.Width / 2;
+         offset = x - ContentLeft - ThumbBounds.Width / 2;
       }
       else
       {
-         offset = b - ContentLeft - DragOffsetX;
+         offset = x - ContentLeft - DragOffsetX;
       }
 
-      // For example, 101 items at interval 2 give MaxValue 201.
-      MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+      // For example, 101 items at interval 2 give ScrollMaximum 201.
+      ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
 
       // When the whole range fits or the thumb has no room to move, the offset stays 0, and the
       // division below is never reached with a zero or negative divisor.
-      if (ContentWidth >= MaxValue || ContentWidth <= ThumbBounds.Width)
+      if (ContentWidth >= ScrollMaximum || ContentWidth <= ThumbBounds.Width)
       {
          ScrollOffset = 0L;
       }
@@ -320,14 +320,14 @@ public partial class ChartControl : Control
       {
          // This inverts the thumb-position mapping in DrawScrollBar, turning a pixel offset back
          // into a scroll offset, which is then clamped to 0..range.
-         ScrollOffset = (long)((double)offset / (double)(ContentWidth - ThumbBounds.Width) * (MaxValue - MinValue));
+         ScrollOffset = (long)((double)offset / (double)(ContentWidth - ThumbBounds.Width) * (ScrollMaximum - ScrollMinimum));
          if (ScrollOffset < 0L)
          {
             ScrollOffset = 0L;
          }
-         else if (ScrollOffset > MaxValue - MinValue)
+         else if (ScrollOffset > ScrollMaximum - ScrollMinimum)
          {
-            ScrollOffset = MaxValue - MinValue;
+            ScrollOffset = ScrollMaximum - ScrollMinimum;
          }
       }
 
@@ -365,7 +365,7 @@ public partial class ChartControl : Control
    }
 
    [MethodImpl(MethodImplOptions.NoInlining)]
-   public void AddSeries(string b, Color d, LineShape e = LineShape.Line, bool @as = true, int by = 0)
+   public void AddSeries(string label, Color color, LineShape style = LineShape.Line, bool enabled = true, int axisIndex = 0)
    {
       int position = 0;
       Series series = new Series();
@@ -373,29 +373,29 @@ public partial class ChartControl : Control
       series.YCoordinates = new List<double>();
       series.XOffsets = new List<double>();
       series.YOffsets = new List<double>();
-      series.Label = b;
+      series.Label = label;
       // If the label is empty once these substrings are removed, a numbered default is used. The
       // count is read before Add, so the number is the new series' zero-based index.
-      if (AreEqual(ReplaceText(ReplaceText(ReplaceText(ReplaceText(b, Module.bx<string>(1065508590), ""), Module.bz<string>(532842616), ""), Module.bz<string>(1969120330), ""), Module.bv<string>(1871664533), ""), ""))
+      if (AreEqual(ReplaceText(ReplaceText(ReplaceText(ReplaceText(label, Module.bx<string>(1065508590), ""), Module.bz<string>(532842616), ""), Module.bz<string>(1969120330), ""), Module.bv<string>(1871664533), ""), ""))
       {
          int count = SeriesList.Count;
          series.Label = ConcatTwo(Module.ca<string>(117690296), count.ToString());
       }
-      series.Tint = d;
-      series.Style = e;
-      series.Enabled = @as;
+      series.Tint = color;
+      series.Style = style;
+      series.Enabled = enabled;
       // Out-of-range axis indexes fall back to axis 0.
-      if (by >= Axes.Count)
+      if (axisIndex >= Axes.Count)
       {
-         by = 0;
+         axisIndex = 0;
       }
-      series.Index = by;
+      series.Index = axisIndex;
       SeriesList.Add(series);
       position = SeriesList.Count - 1;
       if (seriesAdded != null)
       {
          // The event receives the caller's b, not any substituted label.
-         ItemRemovedEventArgs args = new ItemRemovedEventArgs(b, d, position);
+         ItemRemovedEventArgs args = new ItemRemovedEventArgs(label, color, position);
          seriesAdded.Invoke(this, args);
       }
    }

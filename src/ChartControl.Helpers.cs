@@ -19,7 +19,7 @@ public partial class ChartControl : Control
 		{
 			// More points than pixels, so points are not spread and labels are thinned. For
 			// example, 1000 points over 300 pixels gives LabelStep = ceil(3.33) = 4.
-			if (pendingUpdates > ContentWidth)
+			if (sampleCount > ContentWidth)
 			{
 				ItemInterval = 1;
 				if (grow)
@@ -30,18 +30,18 @@ public partial class ChartControl : Control
 				}
 				else
 				{
-					LabelStep = (int)Math.Ceiling((double)pendingUpdates / (double)ContentWidth);
+					LabelStep = (int)Math.Ceiling((double)sampleCount / (double)ContentWidth);
 				}
 			}
-			else if (pendingUpdates != ContentWidth)
+			else if (sampleCount != ContentWidth)
 			{
 				LabelStep = 1;
 				// No point or a single point would make the divisor negative or zero.
-				if (ContentWidth != 1 && pendingUpdates > 1L)
+				if (ContentWidth != 1 && sampleCount > 1L)
 				{
 					// Spreads the points so that the first and last points land on the edges; 11
 					// points over 300 pixels gives floor(299 / 10) = 29.
-					ItemInterval = (int)Math.Floor((ContentWidth - 1d) / (pendingUpdates - 1L));
+					ItemInterval = (int)Math.Floor((ContentWidth - 1d) / (sampleCount - 1L));
 				}
 				else
 				{
@@ -62,7 +62,7 @@ public partial class ChartControl : Control
 	/// Refits each axis to its enabled series. An axis with no enabled series keeps its current
 	/// limits.
 	/// </summary>
-	private void ComputeBarBounds()
+	private void FitAxesToData()
 	{
 		for (int axisIndex = 0; axisIndex < Axes.Count; axisIndex++)
 		{
@@ -546,14 +546,14 @@ public partial class ChartControl : Control
 	}
 
 	/// <summary>
-	/// Throws InvalidOperationException on an empty sequence. MinValue2 does the same.
+	/// Throws InvalidOperationException on an empty sequence. MinOfValues does the same.
 	/// </summary>
-	internal static double MaxValue2(IEnumerable<double> values)
+	internal static double MaxOfValues(IEnumerable<double> values)
 	{
 		return Enumerable.Max(values);
 	}
 
-	internal static double MinValue2(IEnumerable<double> values)
+	internal static double MinOfValues(IEnumerable<double> values)
 	{
 		return Enumerable.Min(values);
 	}

@@ -17,27 +17,27 @@ public partial class ChartControl : Control
             bounds = new Rectangle(0, ContentTop, ContentLeft, GetHeight(this) - ContentTop - BottomMargin);
             if (bounds.Contains(MouseLocation))
             {
-                IsSelecting = true;
+                IsDraggingLeftHead = true;
             }
             else
             {
                 bounds = new Rectangle(ContentLeft, GetHeight(this) - BottomMargin, GetWidth(this) - ContentLeft, FooterHeight);
                 if (bounds.Contains(MouseLocation))
                 {
-                    if (IsHovering)
+                    if (IsOverThumb)
                     {
-                        IsDragStarted = true;
+                        IsThumbGrabbed = true;
                         // Records where inside the thumb it was grabbed, so the thumb doesn't jump
                         // to the pointer while dragging.
                         DragOffsetX = MouseLocation.X - ThumbBounds.X;
                     }
                     else
                     {
-                        IsDragStarted = false;
+                        IsThumbGrabbed = false;
                     }
 
-                    UpdateLayout(MouseLocation.X);
-                    IsClicked = true;
+                    ScrollToPointer(MouseLocation.X);
+                    IsDraggingScrollBar = true;
                 }
                 else
                 {
@@ -56,7 +56,7 @@ public partial class ChartControl : Control
                             var rowBounds = new Rectangle(ContentLeft, rowTop, GetWidth(this) - ContentLeft, rowHeight);
                             if (rowBounds.Contains(MouseLocation))
                             {
-                                SelectedIndex = index;
+                                DraggedRow = index;
                                 break;
                             }
 
@@ -70,11 +70,11 @@ public partial class ChartControl : Control
         if (GetMouseButton(b) == MouseButtons.Right)
         {
             bounds = new Rectangle(ContentLeft, ContentTop, GetWidth(this) - ContentLeft, GetHeight(this) - ContentTop - BottomMargin);
-            // A right-drag range only starts when cutting is enabled and pendingUpdates is
+            // A right-drag range only starts when cutting is enabled and sampleCount is
             // non-zero.
-            if (bounds.Contains(MouseLocation) && allowRightClickCut && pendingUpdates != 0L)
+            if (bounds.Contains(MouseLocation) && allowRightClickCut && sampleCount != 0L)
             {
-                IsDragging = true;
+                IsCutting = true;
                 ArrangeItems(false);
             }
         }
@@ -86,10 +86,10 @@ public partial class ChartControl : Control
     {
         if (GetMouseButton(b) == MouseButtons.Left)
         {
-            IsSelecting = false;
-            IsClicked = false;
-            SelectedIndex = -1;
-            IsHovering = false;
+            IsDraggingLeftHead = false;
+            IsDraggingScrollBar = false;
+            DraggedRow = -1;
+            IsOverThumb = false;
 
             IsHot = false;
             IsPressed = false;
@@ -102,15 +102,15 @@ public partial class ChartControl : Control
             try
             {
                 EnterLock(lockObject, ref lockTaken);
-                if (CurrentOffset != TargetOffset && IsDragging)
+                if (CutEnd != CutStart && IsCutting)
                 {
-                    // Orders the ends so CurrentOffset is the larger one, whichever way the user
+                    // Orders the ends so CutEnd is the larger one, whichever way the user
                     // dragged.
-                    if (CurrentOffset < TargetOffset)
+                    if (CutEnd < CutStart)
                     {
-                        int swap = CurrentOffset;
-                        CurrentOffset = TargetOffset;
-                        TargetOffset = swap;
+                        int swap = CutEnd;
+                        CutEnd = CutStart;
+                        CutStart = swap;
                     }
 
                     // With more than one item per label, both ends are widened to whole blocks of
@@ -118,15 +118,15 @@ public partial class ChartControl : Control
                     if (LabelStep > 1)
                     {
                         int step = 2 * LabelStep;
-                        TargetOffset = step * (TargetOffset / 2);
-                        CurrentOffset = step * (CurrentOffset / 2) + step - 1;
+                        CutStart = step * (CutStart / 2);
+                        CutEnd = step * (CutEnd / 2) + step - 1;
                     }
 
                     // Raised only for a non-empty range that starts at or above 0 and ends below
-                    // pendingUpdates.
-                    if (CurrentOffset > TargetOffset && TargetOffset >= 0 && CurrentOffset < pendingUpdates)
+                    // sampleCount.
+                    if (CutEnd > CutStart && CutStart >= 0 && CutEnd < sampleCount)
                     {
-                        RaiseSelectionChanged(TargetOffset, CurrentOffset);
+                        RaiseSelectionChanged(CutStart, CutEnd);
                     }
                 }
             }
@@ -139,10 +139,10 @@ public partial class ChartControl : Control
             }
 
             // The drag state is cleared whether or not a selection was raised.
-            IsDragging = false;
+            IsCutting = false;
             IsBusy = false;
-            TargetOffset = 0;
-            CurrentOffset = 0;
+            CutStart = 0;
+            CutEnd = 0;
         }
 
         base.OnMouseUp(b);
@@ -150,10 +150,10 @@ public partial class ChartControl : Control
 
     protected override void OnMouseLeave(EventArgs b)
     {
-        IsHovering = false;
+        IsOverThumb = false;
         IsHot = false;
         IsPressed = false;
-        HasData = false;
+        IsPointerInPlot = false;
         ArrangeItems(false);
         base.OnMouseLeave(b);
     }
@@ -256,7 +256,7 @@ public partial class ChartControl : Control
         }
 
         // The wheel is ignored during a right-drag so the marked offsets keep their meaning.
-        if (IsDragging && allowRightClickCut)
+        if (IsCutting && allowRightClickCut)
         {
             base.OnMouseWheel(b);
             return;
@@ -273,7 +273,7 @@ public partial class ChartControl : Control
             try
             {
                 EnterLock(this, ref selfLockTaken);
-                long previousMaxValue = MaxValue;
+                long previousScrollMaximum = ScrollMaximum;
 
                 // Zooming in first reduces LabelStep toward 1. Only after that does ItemInterval
                 // grow, and it stops growing once it passes half the content width.
@@ -305,7 +305,7 @@ public partial class ChartControl : Control
 
                         // Computed in long so large item counts don't overflow. For example, 100
                         // items at interval 4 give 397.
-                        MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+                        ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
                     }
                 }
                 else if (GetWheelDelta(b) < 0)
@@ -339,17 +339,17 @@ public partial class ChartControl : Control
                             ItemInterval = FloorLog2(ItemInterval);
                         }
 
-                        MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+                        ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
                     }
                 }
 
                 // Rescales the scroll position so the sample under the cursor stays put. For
-                // example, MaxValue going from 400 to 800 gives a ratio of 2; with ScrollOffset
+                // example, ScrollMaximum going from 400 to 800 gives a ratio of 2; with ScrollOffset
                 // 100 and the cursor 50 pixels into the content, the new offset is 2 * 150 - 50 =
                 // 250.
-                double ratio = (double)MaxValue / (double)previousMaxValue;
+                double ratio = (double)ScrollMaximum / (double)previousScrollMaximum;
                 int offset = MouseLocation.X - ContentLeft;
-                if (MaxValue > ScrollOffset + ContentWidth || ScrollOffset != 0L)
+                if (ScrollMaximum > ScrollOffset + ContentWidth || ScrollOffset != 0L)
                 {
                     ScrollOffset = (long)RoundValue(ratio * (ScrollOffset + offset)) - offset;
                 }
@@ -391,9 +391,9 @@ public partial class ChartControl : Control
         {
             if (GetKeyData(b) == (Keys.A | Keys.Control))
             {
-                // Fitting is skipped when pendingUpdates is zero. The key is marked handled only
+                // Fitting is skipped when sampleCount is zero. The key is marked handled only
                 // when a fit ran.
-                if (pendingUpdates != 0L)
+                if (sampleCount != 0L)
                 {
                     var lockObject = syncLock;
                     bool syncLockTaken = false;
@@ -405,7 +405,7 @@ public partial class ChartControl : Control
                         EnterLock(lockObject, ref syncLockTaken);
                         EnterLock(this, ref lockTaken);
                         RecalculateLayout(false);
-                        ComputeBarBounds();
+                        FitAxesToData();
                         ArrangeItems(false);
                         SetHandled(b, true);
                     }

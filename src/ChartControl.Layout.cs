@@ -10,7 +10,7 @@ public partial class ChartControl : Control
 		syncLock = CreateObject();
 		SeriesList = new List<Series>();
 		Labels = new List<string>();
-		Annotations = new List<Annotation>();
+		ValueBoxRows = new List<Annotation>();
 		// ChannelCount defaults to 1, so there is one axis from the start.
 		Axes = new List<Limits2>();
 		Axes.Add(new Limits2());
@@ -46,8 +46,8 @@ public partial class ChartControl : Control
 
 		ItemInterval = 1;
 		LabelStep = 1;
-		HoverIndex = -1;
-		SelectedIndex = -1;
+		LastVisible = -1;
+		DraggedRow = -1;
 		// DrawChart writes the axis title 30 px above ContentTop, so the top head is 40 px high.
 		headHeight = 2 * DefaultMargin;
 		headWidth = 60;
@@ -69,10 +69,10 @@ public partial class ChartControl : Control
 
 	/// <summary>
 	/// Lays the control out from the Show* flags and the axis limits, then repaints on the
-	/// control's own thread. b is true on the data path (PopulateSeries and Compose), which may
-	/// run on the import thread.
+	/// control's own thread. isDataUpdate is true on the data path (PopulateSeries and AddSample),
+	/// which may run on the import thread.
 	/// </summary>
-	public void ArrangeItems(bool b)
+	public void ArrangeItems(bool isDataUpdate)
 	{
 		ulong version;
 		bool lockTaken = false;
@@ -108,7 +108,7 @@ public partial class ChartControl : Control
 				DigitCount = MaxOf(DigitCount, MaxOf(GetLength(axis.Count.ToString()), GetLength(axis.Step.ToString())));
 			}
 
-			ComputePages();
+			ComputeVisibleRange();
 			version = processedCount;
 		}
 		finally
@@ -135,11 +135,11 @@ public partial class ChartControl : Control
 				// later version than the one this data repaint was posted for, the data call that
 				// made that version has posted its own repaint behind this one, so this one would
 				// show nothing new.
-				if (b && lastSyncVersion > version)
+				if (isDataUpdate && lastSyncVersion > version)
 				{
 					return;
 				}
-				RebuildRows();
+				BuildValueBoxRows();
 			}
 			finally
 			{
@@ -167,7 +167,7 @@ public partial class ChartControl : Control
 	/// Paints what DrawChart and PaintOverlay leave: the plot rows with their grid and curves, the
 	/// top head, the x values and the marked range.
 	/// </summary>
-	private void PaintFloorPlan(Graphics g)
+	private void PaintPlot(Graphics g)
 	{
 		int width = GetWidth(this);
 		int height = GetHeight(this);
@@ -223,9 +223,9 @@ public partial class ChartControl : Control
 				List<Point> points = new List<Point>();
 				// The count bounds the loop too, since the import thread may be refilling the
 				// coordinates while this paints.
-				for (int i = FirstVisible; i <= HoverIndex && i < series.YCoordinates.Count; i++)
+				for (int i = FirstVisible; i <= LastVisible && i < series.YCoordinates.Count; i++)
 				{
-					int x = ContentLeft + (i - FirstVisible) * ItemInterval + DragStart;
+					int x = ContentLeft + (i - FirstVisible) * ItemInterval + FirstVisibleX;
 					// Scaled as DrawChart scales its labels. Values far off the axis are held 100000
 					// px away, which the clip hides, so the pixel stays within what GDI+ draws.
 					double offset = CeilingValue((axis.UpperLimit - series.YCoordinates[i]) / (axis.UpperLimit - axis.LowerLimit) * (rowHeight - 1));
@@ -280,7 +280,7 @@ public partial class ChartControl : Control
 					{
 						DisposeObject(brush);
 					}
-					x += MeasureTextHeight(series.Label, font) + LineGapPixels;
+					x += MeasureTextWidth(series.Label, font) + LineGapPixels;
 				}
 			}
 
@@ -291,7 +291,7 @@ public partial class ChartControl : Control
 				for (int tick = 0; tick < (int)CeilingValue((double)(width - ContentLeft) / (double)ColumnWidth); tick++)
 				{
 					int item = (int)RoundValue(((double)ScrollOffset + ColumnWidth * tick) / ItemInterval);
-					if (item > HoverIndex)
+					if (item > LastVisible)
 					{
 						break;
 					}
@@ -314,10 +314,10 @@ public partial class ChartControl : Control
 			DisposeObject(textBrush);
 		}
 
-		if (IsDragging && TargetOffset != CurrentOffset)
+		if (IsCutting && CutStart != CutEnd)
 		{
-			int left = ContentLeft + (Math.Min(TargetOffset, CurrentOffset) - FirstVisible) * ItemInterval + DragStart;
-			int right = ContentLeft + (Math.Max(TargetOffset, CurrentOffset) - FirstVisible) * ItemInterval + DragStart;
+			int left = ContentLeft + (Math.Min(CutStart, CutEnd) - FirstVisible) * ItemInterval + FirstVisibleX;
+			int right = ContentLeft + (Math.Max(CutStart, CutEnd) - FirstVisible) * ItemInterval + FirstVisibleX;
 			SolidBrush mark = CreateBrush(Color.FromArgb(55, plotForeColor));
 			try
 			{
@@ -338,7 +338,7 @@ public partial class ChartControl : Control
 		if (showHorizontalScrollBar)
 		{
 			DrawScrollBar(g);
-			if (IsHovering)
+			if (IsOverThumb)
 			{
 				SolidBrush highlight = CreateBrush(scrollThumbHighlightColor);
 				try
@@ -354,7 +354,7 @@ public partial class ChartControl : Control
 
 		if (showValuesOnHover)
 		{
-			PaintGrid(g);
+			PaintValueBox(g);
 		}
 	}
 
@@ -369,9 +369,9 @@ public partial class ChartControl : Control
 		if (GetMouseButton(b) == MouseButtons.None)
 		{
 			Rectangle plot = new Rectangle(ContentLeft, ContentTop, GetWidth(this) - ContentLeft, GetHeight(this) - ContentTop - BottomMargin);
-			HasData = ItemCount > 0L && plot.Contains(location);
+			IsPointerInPlot = ItemCount > 0L && plot.Contains(location);
 			// ThumbBounds is only where the thumb is while the scroll strip is shown.
-			IsHovering = showHorizontalScrollBar && ThumbBounds.Contains(location);
+			IsOverThumb = showHorizontalScrollBar && ThumbBounds.Contains(location);
 			ArrangeItems(false);
 		}
 		else if (GetMouseButton(b) == MouseButtons.Left)
@@ -383,20 +383,20 @@ public partial class ChartControl : Control
 			try
 			{
 				EnterLock(this, ref lockTaken);
-				if (IsClicked)
+				if (IsDraggingScrollBar)
 				{
-					UpdateLayout(location.X);
+					ScrollToPointer(location.X);
 				}
-				else if (SelectedIndex >= 0 && SelectedIndex < Axes.Count)
+				else if (DraggedRow >= 0 && DraggedRow < Axes.Count)
 				{
 					// Dragging right shows earlier items. The offset stays within the range
-					// UpdateLayout keeps it in.
+					// ScrollToPointer keeps it in.
 					if (allowHorizontalPan)
 					{
 						ScrollOffset -= moveX;
-						if (ScrollOffset > MaxValue - MinValue)
+						if (ScrollOffset > ScrollMaximum - ScrollMinimum)
 						{
-							ScrollOffset = MaxValue - MinValue;
+							ScrollOffset = ScrollMaximum - ScrollMinimum;
 						}
 						if (ScrollOffset < 0L)
 						{
@@ -405,11 +405,11 @@ public partial class ChartControl : Control
 					}
 					if (allowVerticalPan)
 					{
-						PanAxis(Axes[SelectedIndex], moveY, rowHeight);
+						PanAxis(Axes[DraggedRow], moveY, rowHeight);
 					}
 					ArrangeItems(false);
 				}
-				else if (IsSelecting && allowVerticalPan)
+				else if (IsDraggingLeftHead && allowVerticalPan)
 				{
 					for (int index = 0; index < Axes.Count; index++)
 					{
@@ -431,11 +431,11 @@ public partial class ChartControl : Control
 				}
 			}
 		}
-		else if (GetMouseButton(b) == MouseButtons.Right && IsDragging)
+		else if (GetMouseButton(b) == MouseButtons.Right && IsCutting)
 		{
 			// Display items, which OnMouseUp orders and widens to samples.
-			TargetOffset = ItemAt(MouseDownLocation.X);
-			CurrentOffset = ItemAt(location.X);
+			CutStart = ItemAt(MouseDownLocation.X);
+			CutEnd = ItemAt(location.X);
 			ArrangeItems(false);
 		}
 
@@ -454,7 +454,7 @@ public partial class ChartControl : Control
 	}
 
 	/// <summary>
-	/// The item under x, found and clamped as RebuildRows finds the item under the pointer.
+	/// The item under x, found and clamped as BuildValueBoxRows finds the item under the pointer.
 	/// </summary>
 	private int ItemAt(int x)
 	{

@@ -3,40 +3,40 @@ using System.Windows.Forms;
 
 public partial class ChartControl : Control
 {
-    public void ComputePages()
+    public void ComputeVisibleRange()
     {
         int first = (int)FloorValue((ScrollOffset - 1.0) / (double)ItemInterval) + 1;
         FirstVisible = first;
-        DragStart = (int)((long)(first + 1 - 1) * (long)ItemInterval + 1 - ScrollOffset) - 1;
+        FirstVisibleX = (int)((long)(first + 1 - 1) * (long)ItemInterval + 1 - ScrollOffset) - 1;
         // Steps back until the first column starts at or left of the edge. With interval 10 and
         // offset 25: 3 and 5, then 2 and -5.
-        while (DragStart > 0)
+        while (FirstVisibleX > 0)
         {
             FirstVisible--;
-            DragStart -= ItemInterval;
+            FirstVisibleX -= ItemInterval;
         }
 
         int last = (int)FloorValue(((double)ScrollOffset + (double)ContentWidth - 1.0) / (double)ItemInterval) + 1;
-        HoverIndex = last - 1;
-        long start = HoverIndex * ItemInterval + 1;
-        Offset = (int)(ContentWidth - (start - ScrollOffset));
+        LastVisible = last - 1;
+        long start = LastVisible * ItemInterval + 1;
+        LastVisibleWidth = (int)(ContentWidth - (start - ScrollOffset));
         // A positive Offset is the width of a partly visible column, so that column is counted.
-        if (Offset > 0)
+        if (LastVisibleWidth > 0)
         {
-            HoverIndex++;
+            LastVisible++;
         }
         else
         {
-            Offset = 0;
+            LastVisibleWidth = 0;
         }
 
-        if (HoverIndex > ItemCount - 1)
+        if (LastVisible > ItemCount - 1)
         {
-            HoverIndex = (int)ItemCount - 1;
+            LastVisible = (int)ItemCount - 1;
         }
     }
 
-    protected virtual int MeasureTextHeight(string text, Font font)
+    protected virtual int MeasureTextWidth(string text, Font font)
     {
         int length = ToBytes(GetDefaultEncoding(), text).Length;
         if (!IsBold(font))

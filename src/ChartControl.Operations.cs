@@ -4,28 +4,28 @@ using System.Windows.Forms;
 
 public partial class ChartControl : Control
 {
-	public void RemoveItemAt(int b)
+	public void RemoveSeriesAt(int index)
 	{
 		// Built before RemoveAt, because afterwards index b names a different series or is out of
 		// range, and handlers must get the removed series' label and tint.
-		ItemRemovedEventArgs args = new ItemRemovedEventArgs(this.SeriesList[b].Label, this.SeriesList[b].Tint, b);
-		this.SeriesList.RemoveAt(b);
+		ItemRemovedEventArgs args = new ItemRemovedEventArgs(this.SeriesList[index].Label, this.SeriesList[index].Tint, index);
+		this.SeriesList.RemoveAt(index);
 		// View state resets only when the last series goes; removing one of several keeps scroll,
 		// hover and labels as they are.
 		if (this.SeriesList.Count == 0)
 		{
 			this.elapsedTicks = 0L;
 			this.ItemCount = 0L;
-			this.pendingUpdates = 0L;
+			this.sampleCount = 0L;
 			this.FirstVisible = 0;
-			this.HoverIndex = -1;
-			this.MaxValue = 0L;
+			this.LastVisible = -1;
+			this.ScrollMaximum = 0L;
 			this.ScrollOffset = 0L;
-			this.DragStart = 0;
-			this.Offset = 0;
+			this.FirstVisibleX = 0;
+			this.LastVisibleWidth = 0;
 			this.ItemInterval = 1;
 			this.LabelStep = 1;
-			this.MinValue = 0;
+			this.ScrollMinimum = 0;
 			this.Labels.Clear();
 		}
 		if (this.seriesRemoved != null)
@@ -76,20 +76,20 @@ public partial class ChartControl : Control
 		}
 		this.elapsedTicks = 0L;
 		this.ItemCount = 0L;
-		this.MaxValue = 0L;
+		this.ScrollMaximum = 0L;
 		this.ScrollOffset = 0L;
-		this.DragStart = 0;
-		this.pendingUpdates = 0L;
+		this.FirstVisibleX = 0;
+		this.sampleCount = 0L;
 		this.FirstVisible = 0;
-		this.HoverIndex = -1;
-		this.Offset = 0;
+		this.LastVisible = -1;
+		this.LastVisibleWidth = 0;
 		this.ItemInterval = 1;
 		this.LabelStep = 1;
-		this.MinValue = 0;
+		this.ScrollMinimum = 0;
 		this.Labels.Clear();
 	}
 
-	public void ClearBarStates()
+	public void ClearSamples()
 	{
 		object obj = this.syncLock;
 		bool flag = false;
@@ -112,15 +112,15 @@ public partial class ChartControl : Control
 				}
 				this.elapsedTicks = 0L;
 				this.ItemCount = 0L;
-				this.MinValue = 0;
-				this.DragStart = 0;
-				this.pendingUpdates = 0L;
+				this.ScrollMinimum = 0;
+				this.FirstVisibleX = 0;
+				this.sampleCount = 0L;
 				this.FirstVisible = 0;
-				this.HoverIndex = -1;
+				this.LastVisible = -1;
 				this.Labels.Clear();
-				this.MaxValue = 0L;
+				this.ScrollMaximum = 0L;
 				this.ScrollOffset = 0L;
-				this.Offset = 0;
+				this.LastVisibleWidth = 0;
 			}
 			finally
 			{
@@ -139,7 +139,7 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void RefreshSamples()
+	public void ResetScales()
 	{
 		object obj = this.syncLock;
 		bool flag = false;
@@ -180,7 +180,7 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void ResetSamplePoints()
+	public void ResetAxisLimits()
 	{
 		object obj = this.syncLock;
 		bool flag = false;
@@ -216,7 +216,7 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void RequestRedraw()
+	public void ResetTimeScale()
 	{
 		object obj = this.syncLock;
 		bool flag = false;
@@ -250,10 +250,10 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void FlushPending()
+	public void FitAxes()
 	{
 		// Returns without locking when nothing is pending.
-		if (this.pendingUpdates == 0L)
+		if (this.sampleCount == 0L)
 		{
 			return;
 		}
@@ -262,7 +262,7 @@ public partial class ChartControl : Control
 		try
 		{
 			Monitor.Enter(self, ref flag);
-			this.ComputeBarBounds();
+			this.FitAxesToData();
 			this.ArrangeItems(false);
 		}
 		finally
@@ -274,9 +274,9 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void FlushPendingAll()
+	public void FitToWidth()
 	{
-		if (this.pendingUpdates == 0L)
+		if (this.sampleCount == 0L)
 		{
 			return;
 		}
@@ -306,66 +306,66 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void SetBarColor(int b, Color d)
+	public void SetSeriesColor(int index, Color color)
 	{
 		// Indices at or past the end are ignored without any error.
-		if (b >= this.SeriesList.Count)
+		if (index >= this.SeriesList.Count)
 		{
 			return;
 		}
-		this.SeriesList[b].Tint = d;
+		this.SeriesList[index].Tint = color;
 		this.ArrangeItems(false);
 	}
 
-	public void SetBarStyle(int b, LineShape d)
+	public void SetSeriesStyle(int index, LineShape style)
 	{
-		if (b >= this.SeriesList.Count)
+		if (index >= this.SeriesList.Count)
 		{
 			return;
 		}
-		this.SeriesList[b].Style = d;
+		this.SeriesList[index].Style = style;
 		this.ArrangeItems(false);
 	}
 
-	public void SetBarVisible(int b, bool d)
+	public void SetSeriesVisible(int index, bool visible)
 	{
-		if (b >= this.SeriesList.Count)
+		if (index >= this.SeriesList.Count)
 		{
 			return;
 		}
-		this.SeriesList[b].Enabled = d;
+		this.SeriesList[index].Enabled = visible;
 		this.ArrangeItems(false);
 	}
 
-	public void SetBarSampleIndex(int b, int d)
+	public void SetSeriesAxis(int index, int axisIndex)
 	{
-		if (b >= this.SeriesList.Count)
+		if (index >= this.SeriesList.Count)
 		{
 			return;
 		}
 		// An out-of-range axis index is ignored and nothing is redrawn.
-		if (d >= 0 && d < this.Axes.Count)
+		if (axisIndex >= 0 && axisIndex < this.Axes.Count)
 		{
-			this.SeriesList[b].Index = d;
+			this.SeriesList[index].Index = axisIndex;
 			this.ArrangeItems(false);
 		}
 	}
 
-	public void SetSamplePosition(int b, double d, double e)
+	public void SetAxisLimits(int axisIndex, double upperLimit, double lowerLimit)
 	{
-		if (b < 0)
+		if (axisIndex < 0)
 		{
 			return;
 		}
-		if (b < this.Axes.Count)
+		if (axisIndex < this.Axes.Count)
 		{
 			ChartControl self = this;
 			bool flag = false;
 			try
 			{
 				Monitor.Enter(self, ref flag);
-				this.Axes[b].UpperLimit = d;
-				this.Axes[b].LowerLimit = e;
+				this.Axes[axisIndex].UpperLimit = upperLimit;
+				this.Axes[axisIndex].LowerLimit = lowerLimit;
 			}
 			finally
 			{
@@ -379,21 +379,21 @@ public partial class ChartControl : Control
 		}
 	}
 
-	public void UpdateScrollOffset(int b)
+	public void UpdateScrollOffset(int addedItems)
 	{
 		// Content that fits, or auto-fit, pins the scroll to 0.
-		if (this.ContentWidth >= this.MaxValue || this.autoFitX)
+		if (this.ContentWidth >= this.ScrollMaximum || this.autoFitX)
 		{
 			this.ScrollOffset = 0L;
 			return;
 		}
 		if (!this.autoScrollToEnd)
 		{
-			// b=3, ItemInterval=2, ContentWidth=100, MinValue=10 adds 6 - 90 = -84.
-			this.ScrollOffset += (long)(b * this.ItemInterval - (this.ContentWidth - (long)this.MinValue));
+			// addedItems=3, ItemInterval=2, ContentWidth=100, ScrollMinimum=10 adds 6 - 90 = -84.
+			this.ScrollOffset += (long)(addedItems * this.ItemInterval - (this.ContentWidth - (long)this.ScrollMinimum));
 			return;
 		}
-		// MaxValue=500, ContentWidth=100 gives 400, showing the last 100 units.
-		this.ScrollOffset = this.MaxValue - this.ContentWidth;
+		// ScrollMaximum=500, ContentWidth=100 gives 400, showing the last 100 units.
+		this.ScrollOffset = this.ScrollMaximum - this.ContentWidth;
 	}
 }

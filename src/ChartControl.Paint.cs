@@ -34,7 +34,7 @@ public partial class ChartControl : Control
 
                 // Bounds and item layout depend on the channel count, so they are recomputed after
                 // it changes.
-                ComputeBarBounds();
+                FitAxesToData();
                 ArrangeItems(false);
                 if (dataChanged != null)
                 {
@@ -44,7 +44,7 @@ public partial class ChartControl : Control
                 }
             }//end if
 
-            PaintFloorPlan(g);
+            PaintPlot(g);
             DrawChart(g);
             PaintOverlay(g);
             base.OnPaint(e);
@@ -64,15 +64,15 @@ public partial class ChartControl : Control
     /// <summary>
     /// Builds the rows shown in the cursor box for the item under the pointer
     /// </summary>
-    private void RebuildRows()
+    private void BuildValueBoxRows()
     {
         int enabledCount = 0;
         string labelText = "";
         string rangeText = "";
         RowIndex = 0;
 
-        Annotations.Clear();
-        if (!HasData)
+        ValueBoxRows.Clear();
+        if (!IsPointerInPlot)
         {
             return;
         }
@@ -81,26 +81,26 @@ public partial class ChartControl : Control
         PointerX = MouseLocation.X;
         // Rounding selects the nearest item to the pointer. The result is clamped only at the
         // upper end, so a pointer past the last item maps to the last item.
-        LabelIndex = (int)RoundValue(((double)ScrollOffset + (double)PointerX - ContentLeft) / ItemInterval);
-        if (LabelIndex > ItemCount - 1L)
+        PointerItem = (int)RoundValue(((double)ScrollOffset + (double)PointerX - ContentLeft) / ItemInterval);
+        if (PointerItem > ItemCount - 1L)
         {
-            LabelIndex = (int)ItemCount - 1;
+            PointerItem = (int)ItemCount - 1;
         }
 
-        CurrentX = ContentLeft + (LabelIndex - FirstVisible) * ItemInterval + DragStart;
-        if (CurrentX < ContentLeft)
+        CursorX = ContentLeft + (PointerItem - FirstVisible) * ItemInterval + FirstVisibleX;
+        if (CursorX < ContentLeft)
         {
             return;
         }
-        if (CurrentX >= ContentWidth + ContentLeft)
+        if (CursorX >= ContentWidth + ContentLeft)
         {
             return;
         }
 
-        Annotations.Add(new Annotation(Module.bv<string>(2008937369), false, rowHeaderColor, false));
+        ValueBoxRows.Add(new Annotation(Module.bv<string>(2008937369), false, rowHeaderColor, false));
         // Widths are counted in encoded bytes, not pixels. They are converted to pixels at the
         // end.
-        TextWidth = ToBytes(GetDefaultEncoding(), Annotations[0].Text).Length;
+        TextWidth = ToBytes(GetDefaultEncoding(), ValueBoxRows[0].Text).Length;
         RowIndex = 0;
 
         foreach (Series series in SeriesList)
@@ -130,33 +130,33 @@ public partial class ChartControl : Control
             int axisHeight = (GetHeight(this) - ContentTop - BottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
             // The value is scaled between the axis limits, with UpperLimit at the top of its axis
             // band.
-            long pointY = ContentTop + series.Index * axisHeight + series.Index * 8 + (long)CeilingValue(((double)axis.UpperLimit - series.YCoordinates[LabelIndex]) / (axis.UpperLimit - axis.LowerLimit) * (axisHeight - 1));
+            long pointY = ContentTop + series.Index * axisHeight + series.Index * 8 + (long)CeilingValue(((double)axis.UpperLimit - series.YCoordinates[PointerItem]) / (axis.UpperLimit - axis.LowerLimit) * (axisHeight - 1));
             bool isNear = AbsoluteLong(MouseLocation.Y - pointY) < 20L;
 
             if (fits | isNear)
             {
-                double value = series.YCoordinates[LabelIndex];
-                Annotations.Add(new Annotation(ConcatFour(Module.ca<string>(-958184401), series.Label, Module.ca<string>(-389607384), value.ToString()), true, series.Tint, isNear));
+                double value = series.YCoordinates[PointerItem];
+                ValueBoxRows.Add(new Annotation(ConcatFour(Module.ca<string>(-958184401), series.Label, Module.ca<string>(-389607384), value.ToString()), true, series.Tint, isNear));
                 // Annotations[0] is the header and series rows follow it, so RowIndex + 1 is the
                 // row just added. The later rows use offsets +2, +3 and +4.
-                if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 1].Text).Length)
+                if (TextWidth < ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 1].Text).Length)
                 {
-                    TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 1].Text).Length;
+                    TextWidth = ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 1].Text).Length;
                 }
                 RowIndex++;
             }
         }
 
-        Annotations.Add(new Annotation(Module.ca<string>(-1476031650), false, rowHeaderColor, false));
-        if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 1].Text).Length)
+        ValueBoxRows.Add(new Annotation(Module.ca<string>(-1476031650), false, rowHeaderColor, false));
+        if (TextWidth < ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 1].Text).Length)
         {
-            TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 1].Text).Length;
+            TextWidth = ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 1].Text).Length;
         }
 
-        Annotations.Add(new Annotation(Module.bx<string>(1915615080), false, rowHeaderColor, false));
-        if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 2].Text).Length)
+        ValueBoxRows.Add(new Annotation(Module.bx<string>(1915615080), false, rowHeaderColor, false));
+        if (TextWidth < ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 2].Text).Length)
         {
-            TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 2].Text).Length;
+            TextWidth = ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 2].Text).Length;
         }
 
         labelText = "";
@@ -166,29 +166,29 @@ public partial class ChartControl : Control
         {
             if (!useInputAsXAxis)
             {
-                labelText = LabelIndex.ToString();
+                labelText = PointerItem.ToString();
             }
-            else if (LabelIndex < Labels.Count)
+            else if (PointerItem < Labels.Count)
             {
-                labelText = ConcatFour(Labels[LabelIndex], Module.bx<string>(-203531685), LabelIndex.ToString(), Module.bv<string>(-1685254564));
+                labelText = ConcatFour(Labels[PointerItem], Module.bx<string>(-203531685), PointerItem.ToString(), Module.bv<string>(-1685254564));
             }
             else
             {
                 return;
             }
 
-            Annotations.Add(new Annotation(ConcatTwo(Module.bv<string>(-392188614), labelText), false, rowHeaderColor, false));
-            if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 3].Text).Length)
+            ValueBoxRows.Add(new Annotation(ConcatTwo(Module.bv<string>(-392188614), labelText), false, rowHeaderColor, false));
+            if (TextWidth < ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 3].Text).Length)
             {
-                TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 3].Text).Length;
+                TextWidth = ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 3].Text).Length;
             }
         }
         else
         {
-            // The index is grouped in pairs of items. For example, with LabelStep 3 and LabelIndex
+            // The index is grouped in pairs of items. For example, with LabelStep 3 and PointerItem
             // 5, span = 6, firstLabel = 12 and lastLabel = 17.
             int labelSpan = 2 * LabelStep;
-            int firstLabel = labelSpan * (LabelIndex / 2);
+            int firstLabel = labelSpan * (PointerItem / 2);
             int lastLabel = firstLabel + labelSpan - 1;
 
             if (!useInputAsXAxis)
@@ -210,16 +210,16 @@ public partial class ChartControl : Control
                 rangeText = ConcatAll(new string[] { Module.ca<string>(-247967649), Labels[lastLabel], Module.bz<string>(328650503), lastLabel.ToString(), Module.ca<string>(1265393899) });
             }
 
-            Annotations.Add(new Annotation(ConcatTwo(Module.bv<string>(-392188614), labelText), false, rowHeaderColor, false));
-            if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 3].Text).Length)
+            ValueBoxRows.Add(new Annotation(ConcatTwo(Module.bv<string>(-392188614), labelText), false, rowHeaderColor, false));
+            if (TextWidth < ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 3].Text).Length)
             {
-                TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 3].Text).Length;
+                TextWidth = ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 3].Text).Length;
             }
 
-            Annotations.Add(new Annotation(rangeText, false, rowHeaderColor, false));
-            if (TextWidth < ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 4].Text).Length)
+            ValueBoxRows.Add(new Annotation(rangeText, false, rowHeaderColor, false));
+            if (TextWidth < ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 4].Text).Length)
             {
-                TextWidth = ToBytes(GetDefaultEncoding(), Annotations[RowIndex + 4].Text).Length;
+                TextWidth = ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 4].Text).Length;
             }
         }
 
@@ -227,43 +227,43 @@ public partial class ChartControl : Control
         // TextWidth 20 at size 9 gives 20 * 4 + 17 + 10 = 107.
         BoxWidth = TextWidth * ((int)GetFontSize(GetControlFont(this)) / 2) + 5 + 12;
         // The height is recomputed from the rows actually added.
-        BoxHeight = Annotations.Count * GetFontHeight(GetControlFont(this));
+        BoxHeight = ValueBoxRows.Count * GetFontHeight(GetControlFont(this));
         BoxHeight += 10;
         BoxWidth += 10;
-    }// end RebuildRows
+    }// end BuildValueBoxRows
 
 
     /// <summary>
     /// Draws the cursor line and the box with the rows for the item under the pointer
     /// </summary>
-    private void PaintGrid(Graphics g)
+    private void PaintValueBox(Graphics g)
     {
         int boxX = 0;
         int boxY = 0;
         Overlay overlay = new Overlay();
 
-        if (!HasData)
+        if (!IsPointerInPlot)
         {
             return;
         }
 
         //check if cursor position is valid
-        if (CurrentX < ContentLeft)
+        if (CursorX < ContentLeft)
         {
             return;
         }
-        if (CurrentX >= ContentWidth + ContentLeft)
+        if (CursorX >= ContentWidth + ContentLeft)
         {
             return;
         }
 
         overlay.IsDragging = true;
-        overlay.StartPoint = new Point(CurrentX, ContentTop);
-        overlay.EndPoint = new Point(CurrentX, GetHeight(this) - BottomMargin);
+        overlay.StartPoint = new Point(CursorX, ContentTop);
+        overlay.EndPoint = new Point(CursorX, GetHeight(this) - BottomMargin);
 
         // The box sits 11 px right of the cursor line and 20 px below the pointer. It is pulled
         // back inside the right edge and above the bottom margin.
-        boxX = CurrentX + 11;
+        boxX = CursorX + 11;
         boxY = MouseLocation.Y + 20;
         if (boxX + BoxWidth > GetWidth(this))
         {
@@ -277,7 +277,7 @@ public partial class ChartControl : Control
         overlay.LastPoint = new Point(boxX, boxY);
         overlay.OriginPoint = MouseLocation;
         overlay.Bounds = new Rectangle(boxX, boxY, BoxWidth, BoxHeight);
-        overlay.Annotations = Annotations;
+        overlay.Annotations = ValueBoxRows;
 
         using (Pen dashedPen = CreatePen(Color.LightGray, 1f))
         {
@@ -340,5 +340,5 @@ public partial class ChartControl : Control
 
             counter++;
         }//end for
-    }// end PaintGrid
+    }// end PaintValueBox
 }

@@ -57,38 +57,38 @@ public partial class ChartControl : Control
 			{
 				return "";
 			}
-			if (limitDataCache && pendingUpdates >= MaxCacheSize)
+			if (limitDataCache && sampleCount >= MaxCacheSize)
 			{
-				ClearBarStates();
+				ClearSamples();
 			}
 			int seriesCount = SeriesList.Count;
 			// With nothing stored yet, the bounds come from this batch alone rather than being
 			// merged with earlier ones.
-			if (pendingUpdates == 0L)
+			if (sampleCount == 0L)
 			{
 				for (int i = 0; i < SeriesList.Count; i++)
 				{
-					SeriesList[i].Minimum = MaxValue2(values[i]);
-					SeriesList[i].Maximum = MinValue2(values[i]);
+					SeriesList[i].Minimum = MaxOfValues(values[i]);
+					SeriesList[i].Maximum = MinOfValues(values[i]);
 				}
 			}
 			else
 			{
 				for (int i = 0; i < SeriesList.Count; i++)
 				{
-					if (SeriesList[i].Minimum < MaxValue2(values[i]))
+					if (SeriesList[i].Minimum < MaxOfValues(values[i]))
 					{
-						SeriesList[i].Minimum = MaxValue2(values[i]);
+						SeriesList[i].Minimum = MaxOfValues(values[i]);
 					}
-					if (SeriesList[i].Maximum > MinValue2(values[i]))
+					if (SeriesList[i].Maximum > MinOfValues(values[i]))
 					{
-						SeriesList[i].Maximum = MinValue2(values[i]);
+						SeriesList[i].Maximum = MinOfValues(values[i]);
 					}
 				}
 			}
 			if (autoFitY)
 			{
-				ComputeBarBounds();
+				FitAxesToData();
 			}
 			try
 			{
@@ -102,11 +102,11 @@ public partial class ChartControl : Control
 			{
 				// Some series may already hold the batch, so all state is cleared instead of
 				// leaving series of unequal length.
-				ClearBarStates();
+				ClearSamples();
 				return "Error 7";
 			}
 			// Counts every raw point stored per series, not just those still pending.
-			pendingUpdates = SeriesList[0].XOffsets.Count;
+			sampleCount = SeriesList[0].XOffsets.Count;
 			if (LabelStep == 1)
 			{
 				if (autoFitX)
@@ -124,12 +124,12 @@ public partial class ChartControl : Control
 					}
 					catch (Exception)
 					{
-						ClearBarStates();
+						ClearSamples();
 						return "Error 8";
 					}
 					ItemCount = SeriesList[0].YCoordinates.Count;
-					// E.g. ItemCount 5 with ItemInterval 3 gives MaxValue 13.
-					MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+					// E.g. ItemCount 5 with ItemInterval 3 gives ScrollMaximum 13.
+					ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
 					UpdateScrollOffset(count);
 				}
 			}
@@ -147,7 +147,7 @@ public partial class ChartControl : Control
 				}
 				catch (Exception)
 				{
-					ClearBarStates();
+					ClearSamples();
 					return "Error 9";
 				}
 				int pending = SeriesList[0].YOffsets.Count;
@@ -162,7 +162,7 @@ public partial class ChartControl : Control
 					int consumed = step * (pending / step);
 					// If autofit is on and the new pairs would pass ContentWidth, the layout is
 					// rebuilt instead of appending.
-					if (autoFitX && (int)(MaxValue + 2 * (pending / step)) > ContentWidth)
+					if (autoFitX && (int)(ScrollMaximum + 2 * (pending / step)) > ContentWidth)
 					{
 						RecalculateLayout(false);
 					}
@@ -216,7 +216,7 @@ public partial class ChartControl : Control
 						}
 					}
 					ItemCount = SeriesList[0].YCoordinates.Count;
-					MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+					ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
 					UpdateScrollOffset(2 * (pending / step));
 				}
 			}
@@ -357,17 +357,17 @@ public partial class ChartControl : Control
 						index++;
 					}
 					// The tail of XOffsets not yet reduced is copied back into YOffsets, e.g.
-					// pendingUpdates 14, step 6 gives GetRange(12, 2).
-					int fullLength = step * (int)(pendingUpdates / step);
-					int remainder = (int)pendingUpdates % step;
+					// sampleCount 14, step 6 gives GetRange(12, 2).
+					int fullLength = step * (int)(sampleCount / step);
+					int remainder = (int)sampleCount % step;
 					SeriesList[seriesIndex].YOffsets = SeriesList[seriesIndex].XOffsets.GetRange(fullLength, remainder);
 				}
 				ItemCount = SeriesList[0].YCoordinates.Count;
-				MaxValue = (ItemCount - 1L) * ItemInterval + 1L;
+				ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
 			}
 			catch (Exception)
 			{
-				ClearBarStates();
+				ClearSamples();
 			}
 		}
 		finally

@@ -24,11 +24,11 @@ public partial class ChartControl : Control
 
 	private bool showValuesOnHover;
 
-	protected int TargetOffset;
+	protected int CutStart;
 
-	protected int CurrentOffset;
+	protected int CutEnd;
 
-	protected bool IsDragging;
+	protected bool IsCutting;
 
 	protected bool IsBusy;
 
@@ -108,11 +108,11 @@ public partial class ChartControl : Control
 
 	protected int FirstVisible;
 
-	protected int HoverIndex;
+	protected int LastVisible;
 
-	protected int DragStart;
+	protected int FirstVisibleX;
 
-	protected int Offset;
+	protected int LastVisibleWidth;
 
 	protected int DigitCount;
 
@@ -120,19 +120,19 @@ public partial class ChartControl : Control
 
 	protected bool IsPressed;
 
-	protected bool IsHovering;
+	protected bool IsOverThumb;
 
 	protected bool IsHot;
 
-	protected bool IsDragStarted;
+	protected bool IsThumbGrabbed;
 
-	protected bool IsSelecting;
+	protected bool IsDraggingLeftHead;
 
-	protected bool IsClicked;
+	protected bool IsDraggingScrollBar;
 
-	protected int SelectedIndex;
+	protected int DraggedRow;
 
-	protected bool HasData;
+	protected bool IsPointerInPlot;
 
 	protected Point MouseDownLocation;
 
@@ -142,15 +142,15 @@ public partial class ChartControl : Control
 
 	private int ContentWidth;
 
-	private int MinValue;
+	private int ScrollMinimum;
 
-	private long MaxValue;
+	private long ScrollMaximum;
 
 	private long ScrollOffset;
 
 	private long ItemCount;
 
-	private long pendingUpdates;
+	private long sampleCount;
 
 	public List<Series> SeriesList;
 
@@ -162,11 +162,11 @@ public partial class ChartControl : Control
 
 	private int PointerX;
 
-	private int LabelIndex;
+	private int PointerItem;
 
-	private int CurrentX;
+	private int CursorX;
 
-	private List<Annotation> Annotations;
+	private List<Annotation> ValueBoxRows;
 
 	private int TextWidth;
 
@@ -245,7 +245,7 @@ public partial class ChartControl : Control
 	/// The signature matches TimerCallback. It takes the lock on this, the same lock OnResize
 	/// takes, so the 64-bit copy is never split, even on a 32-bit process.
 	/// </summary>
-	private void CommitVersion(object b)
+	private void CommitVersion(object state)
 	{
 		bool flag = default(bool);
 		try
@@ -410,9 +410,9 @@ public partial class ChartControl : Control
 			// survives the switch.
 			if (!allowRightClickCut)
 			{
-				TargetOffset = 0;
-				CurrentOffset = 0;
-				IsDragging = false;
+				CutStart = 0;
+				CutEnd = 0;
+				IsCutting = false;
 				IsBusy = false;
 			}
 		}

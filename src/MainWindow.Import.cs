@@ -508,7 +508,7 @@ public partial class MainWindow : Window
             {
                 // Runs on every exit, including early returns and exceptions, so the chart is
                 // flushed and redrawn even after an aborted import.
-                Owner.chartControl.FlushPendingAll();
+                Owner.chartControl.FitToWidth();
                 SleepFor(200);
                 InvokeOnDispatcher(GetDispatcher(Owner), RefreshChart);
             }

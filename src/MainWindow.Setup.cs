@@ -296,7 +296,7 @@ public partial class MainWindow : Window
 			values.Add(series.XOffsets.GetRange(first, count));
 		}
 		cutChart.PopulateSeries(values, chartControl.UseInputAsXAxis ? chartControl.Labels.GetRange(first, count) : null);
-		cutChart.FlushPendingAll();
+		cutChart.FitToWidth();
 
 		instanceCount++;
 		Window window = CreateWindow();

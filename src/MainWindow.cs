@@ -43,11 +43,11 @@ public partial class MainWindow : Window
 				if (i != this.channels.IndexOf(seriesItem))
 				{
 					this.channels[i].Show = false;
-					this.chartControl.SetBarVisible(i, false);
+					this.chartControl.SetSeriesVisible(i, false);
 				}
 			}
 		}
-		this.chartControl.SetBarVisible(this.channels.IndexOf(seriesItem), GetIsChecked(checkBox) == true);
+		this.chartControl.SetSeriesVisible(this.channels.IndexOf(seriesItem), GetIsChecked(checkBox) == true);
 		this.ApplyAutoAdapt();
 	}
 
@@ -59,7 +59,7 @@ public partial class MainWindow : Window
 		// unchanged.
 		if (GetSelectedIndex(comboBox) >= 0 && GetSelectedIndex(comboBox) <= 1)
 		{
-			this.chartControl.SetBarStyle(this.channels.IndexOf(seriesItem), (LineShape)GetSelectedIndex(comboBox));
+			this.chartControl.SetSeriesStyle(this.channels.IndexOf(seriesItem), (LineShape)GetSelectedIndex(comboBox));
 		}
 	}
 
@@ -70,11 +70,11 @@ public partial class MainWindow : Window
 		bool? isChecked = GetIsChecked(toggleButton);
 		if (isChecked == true)
 		{
-			this.chartControl.SetBarStyle(this.channels.IndexOf(seriesItem), LineShape.Stairs);
+			this.chartControl.SetSeriesStyle(this.channels.IndexOf(seriesItem), LineShape.Stairs);
 		}
 		else
 		{
-			this.chartControl.SetBarStyle(this.channels.IndexOf(seriesItem), LineShape.Line);
+			this.chartControl.SetSeriesStyle(this.channels.IndexOf(seriesItem), LineShape.Line);
 		}
 	}
 
@@ -88,7 +88,7 @@ public partial class MainWindow : Window
 			// swatch matches the curve.
 			SolidBrush solidBrush = CreateSolidBrush(GetDialogColor(colorDialog));
 			Color color = GetBrushColor(solidBrush);
-			this.chartControl.SetBarColor(this.channels.IndexOf(seriesItem), Color.FromArgb((int)color.A, (int)color.R, (int)color.G, (int)color.B));
+			this.chartControl.SetSeriesColor(this.channels.IndexOf(seriesItem), Color.FromArgb((int)color.A, (int)color.R, (int)color.G, (int)color.B));
 			seriesItem.color = CreateSolidColorBrush(System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B));
 		}
 	}
@@ -98,8 +98,8 @@ public partial class MainWindow : Window
 		// Sample points are rebuilt and pending work flushed only when AutoAdapt is on.
 		if (this.Options.AutoAdapt)
 		{
-			this.chartControl.ResetSamplePoints();
-			this.chartControl.FlushPending();
+			this.chartControl.ResetAxisLimits();
+			this.chartControl.FitAxes();
 		}
 	}
 
@@ -107,7 +107,7 @@ public partial class MainWindow : Window
 	{
 		foreach (SeriesItem seriesItem in GetSelectedItems(this.ChannelList))
 		{
-			this.chartControl.SetBarVisible(this.channels.IndexOf(seriesItem), true);
+			this.chartControl.SetSeriesVisible(this.channels.IndexOf(seriesItem), true);
 			seriesItem.Show = true;
 		}
 		this.ApplyAutoAdapt();
@@ -117,7 +117,7 @@ public partial class MainWindow : Window
 	{
 		foreach (SeriesItem seriesItem in GetSelectedItems(this.ChannelList))
 		{
-			this.chartControl.SetBarVisible(this.channels.IndexOf(seriesItem), false);
+			this.chartControl.SetSeriesVisible(this.channels.IndexOf(seriesItem), false);
 			seriesItem.Show = false;
 		}
 		this.ApplyAutoAdapt();
@@ -131,7 +131,7 @@ public partial class MainWindow : Window
 		SetMenuItemChecked(this.ToggleAllMenuItem, false);
 		for (int i = 0; i < this.chartControl.SeriesList.Count; i++)
 		{
-			this.chartControl.SetBarVisible(i, true);
+			this.chartControl.SetSeriesVisible(i, true);
 			this.channels[i].Show = true;
 		}
 		this.ApplyAutoAdapt();
@@ -141,7 +141,7 @@ public partial class MainWindow : Window
 	{
 		for (int i = 0; i < this.chartControl.SeriesList.Count; i++)
 		{
-			this.chartControl.SetBarVisible(i, false);
+			this.chartControl.SetSeriesVisible(i, false);
 			this.channels[i].Show = false;
 		}
 	}
@@ -156,7 +156,7 @@ public partial class MainWindow : Window
 			this.HideAllChannels(null, null);
 			if (this.channels.Count > 0)
 			{
-				this.chartControl.SetBarVisible(0, true);
+				this.chartControl.SetSeriesVisible(0, true);
 				this.channels[0].Show = true;
 			}
 		}
@@ -164,7 +164,7 @@ public partial class MainWindow : Window
 		{
 			for (int i = 0; i < this.chartControl.SeriesList.Count; i++)
 			{
-				this.chartControl.SetBarVisible(i, true);
+				this.chartControl.SetSeriesVisible(i, true);
 				this.channels[i].Show = true;
 			}
 		}
@@ -209,8 +209,8 @@ public partial class MainWindow : Window
 			// must have the same order and length.
 			this.chartControl.SeriesList[k].Index = this.channels[k].AxisIndex;
 		}
-		this.chartControl.ResetSamplePoints();
-		this.chartControl.FlushPending();
+		this.chartControl.ResetAxisLimits();
+		this.chartControl.FitAxes();
 	}
 
 	private void ResetAxisIndices(object sender, RoutedEventArgs e)
@@ -227,8 +227,8 @@ public partial class MainWindow : Window
 			this.chartControl.SeriesList[i].Index = i;
 			this.channels[i].AxisIndex = i;
 		}
-		this.chartControl.ResetSamplePoints();
-		this.chartControl.FlushPending();
+		this.chartControl.ResetAxisLimits();
+		this.chartControl.FitAxes();
 	}
 
 	private void ClearAxisIndices(object sender, RoutedEventArgs e)
@@ -240,8 +240,8 @@ public partial class MainWindow : Window
 			this.channels[i].AxisIndex = 0;
 		}
 		this.chartControl.ChannelCount = 1;
-		this.chartControl.ResetSamplePoints();
-		this.chartControl.FlushPending();
+		this.chartControl.ResetAxisLimits();
+		this.chartControl.FitAxes();
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
@@ -264,7 +264,7 @@ public partial class MainWindow : Window
 		this.chartControl.IsOpen = false;
 		this.chartControl.IsOpen = true;
 		this.chartControl.ResetView();
-		this.chartControl.RefreshSamples();
+		this.chartControl.ResetScales();
 		this.chartControl.ChannelCount = 1;
 		this.channels.Clear();
 		InvokeOnDispatcher(GetDispatcher(this), new Action(ShowFatalError));

@@ -23,7 +23,7 @@ public class Series
 
 	/// <summary>
 	/// Both limits stay 0.0 until assigned. Minimum holds the largest value stored and Maximum the
-	/// smallest: PopulateSeries and Compose write them so, and ComputeBarBounds reads them so.
+	/// smallest: PopulateSeries and AddSample write them so, and FitAxesToData reads them so.
 	/// </summary>
 	public double Minimum;
 

@@ -15,7 +15,7 @@ public class ChartControlTests
         public int[] Margins => new[] { ContentTop, ContentLeft, BottomMargin };
         public int Digits => DigitCount;
         public int First => FirstVisible;
-        public int Last => HoverIndex;
+        public int Last => LastVisible;
         public void Mouse(string what, MouseButtons button, int x, int y, int delta = 0)
         {
             var e = new MouseEventArgs(button, 1, x, y, delta);
@@ -111,13 +111,13 @@ public class ChartControlTests
         c.ShowBottomHead = true;
         Assert.Equal(40, c.Margins[2]);
 
-        c.SetSamplePosition(0, 1000.5, -20.5);
+        c.SetAxisLimits(0, 1000.5, -20.5);
         Limits2 axis = c.Axes[0];
         Assert.Equal(new[] { 1000, -20, 4 }, new[] { axis.Count, axis.Step, c.Digits });
         // Labels are at least one text line apart and, stepping 1-2-5, under 2.5 lines.
         double spacing = axis.Seed * 359 / 1021d;
         Assert.InRange(spacing, c.Font.Height, 2.5 * c.Font.Height);
-        c.SetSamplePosition(0, 0.5, -0.5);
+        c.SetAxisLimits(0, 0.5, -0.5);
         Assert.Equal(1u, axis.Seed);
     }
 
@@ -125,9 +125,9 @@ public class ChartControlTests
     public void CurvesAreStraightOrStairsClippedToTheRowAndHiddenWhenDisabledWithXValuesBesideTicks()
     {
         var c = Filled(2, 1, i => i == 0 ? 8 : -8, i => i == 0 ? 8 : -8, i => i == 0 ? 0 : -1e12, i => 0);
-        c.SetBarStyle(1, LineShape.Stairs);
-        c.SetBarVisible(3, false);
-        c.FlushPendingAll();
+        c.SetSeriesStyle(1, LineShape.Stairs);
+        c.SetSeriesVisible(3, false);
+        c.FitToWidth();
         var bmp = Draw(c);
         // Two items at the plot's edges; at x 430, 8 is at y 70, the middle at 190.
         var lime = Find(bmp, new Rectangle(430, 40, 1, 300), p => p.ToArgb() == Color.Lime.ToArgb());
@@ -151,7 +151,7 @@ public class ChartControlTests
         c.ShowGrid = false;
         var handle = c.Handle;
         c.Mouse("move", MouseButtons.None, 70, 205);
-        var rows = (List<Annotation>)typeof(ChartControl).GetField("Annotations", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c);
+        var rows = (List<Annotation>)typeof(ChartControl).GetField("ValueBoxRows", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c);
         Assert.Contains(rows, r => r.IsActive && r.Text.Contains("series number 0") && r.Text.EndsWith("15"));
         Color box = Draw(c).GetPixel(83, 227);
         Assert.True(box.R > 60 && box.R < 90 && box.G > 40 && box.G < 60);
@@ -288,7 +288,7 @@ public class ChartControlTests
         var c = new Probe { Size = new Size(800, 400), AutoFitY = true, IsOpen = true, ChannelCount = 2 };
         c.AddSeries("a", Color.Lime, LineShape.Line, true, 0);
         c.AddSeries("b", Color.Yellow, LineShape.Line, true, 1);
-        c.SetSamplePosition(1, 120, 0);
+        c.SetAxisLimits(1, 120, 0);
         c.PopulateSeries(new List<List<double>> { new List<double> { 0, 100 }, new List<double> { 30, 110 } });
         Assert.Equal(new double[] { 125, -25, 130, 10 }, new[] { c.Axes[0].UpperLimit, c.Axes[0].LowerLimit, c.Axes[1].UpperLimit, c.Axes[1].LowerLimit });
     }
@@ -349,10 +349,10 @@ public class ChartControlTests
         string removed = null;
         int views = 0;
         c.SeriesRemoved += (s, e) => removed = e.Text;
-        c.RemoveItemAt(0);
+        c.RemoveSeriesAt(0);
         Assert.Equal("series number 0", removed);
         Assert.Equal(50, c.Labels.Count);
-        c.RemoveItemAt(0);
+        c.RemoveSeriesAt(0);
         Assert.Empty(c.Labels);
         Assert.Equal(-1, c.Last);
 
@@ -370,8 +370,8 @@ public class ChartControlTests
     {
         var c = new Probe { Size = new Size(800, 400), AutoFitX = true, IsOpen = true };
         c.AddSeries("s", Color.Lime);
-        var adder = new Thread(() => { if (compose) c.Compose(new List<double> { 1 }); else c.PopulateSeries(new List<List<double>> { new List<double> { 1, 2 } }); }) { IsBackground = true };
-        var reset = new Thread(c.ClearBarStates) { IsBackground = true };
+        var adder = new Thread(() => { if (compose) c.AddSample(new List<double> { 1 }); else c.PopulateSeries(new List<List<double>> { new List<double> { 1, 2 } }); }) { IsBackground = true };
+        var reset = new Thread(c.ClearSamples) { IsBackground = true };
         // Holding the series lock stops the adder at its layout step, then the reset starts.
         lock (c.SeriesList)
         {
@@ -388,11 +388,11 @@ public class ChartControlTests
     public void ComposeAppendsOneSamplePerSeriesAndRefusesAMismatch()
     {
         var c = Filled(3, 1, i => i, i => -i);
-        Assert.Equal("", c.Compose(new List<double> { 7, -7 }, "x"));
+        Assert.Equal("", c.AddSample(new List<double> { 7, -7 }, "x"));
         Assert.Equal(new double[] { 0, 1, 2, 7 }, c.SeriesList[0].YCoordinates);
         Assert.Equal(new double[] { 0, -1, -2, -7 }, c.SeriesList[1].YCoordinates);
         Assert.Equal("x", c.Labels[3]);
-        Assert.Equal("Dimension error B and Out_Data.Count!", c.Compose(new List<double> { 1 }));
+        Assert.Equal("Dimension error B and Out_Data.Count!", c.AddSample(new List<double> { 1 }));
         Assert.Equal(4, c.SeriesList[0].XOffsets.Count);
     }
 }
