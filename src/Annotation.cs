@@ -4,20 +4,20 @@ public class Annotation
 {
 	public string Text = "";
 
-	public bool IsActive;
+	public bool HasSwatch;
 
-	public bool IsLocked = false;
+	public bool IsNearPointer = false;
 
 	public Color Highlight = Color.White;
 
 	/// <summary>
-	/// isLocked is optional and defaults to false.
+	/// isNearPointer is optional and defaults to false.
 	/// </summary>
-	public Annotation(string text, bool isActive, Color highlight, bool isLocked = false)
+	public Annotation(string text, bool hasSwatch, Color highlight, bool isNearPointer = false)
 	{
 		Text = text;
-		IsActive = isActive;
+		HasSwatch = hasSwatch;
 		Highlight = highlight;
-		IsLocked = isLocked;
+		IsNearPointer = isNearPointer;
 	}
 }

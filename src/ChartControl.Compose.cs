@@ -27,7 +27,7 @@ public partial class ChartControl : Control {
             {
                 return "Dimension error B and Out_Data.Count!";
             }
-            if (SeriesList[0].XOffsets.Count + 1 >= 2147483647)
+            if (SeriesList[0].Samples.Count + 1 >= 2147483647)
             {
                 return "Data capacity exceeded!";
             }
@@ -44,21 +44,21 @@ public partial class ChartControl : Control {
             {
                 for (int n = 0; n < SeriesList.Count; n++)
                 {
-                    SeriesList[n].Minimum = values[n];
                     SeriesList[n].Maximum = values[n];
+                    SeriesList[n].Minimum = values[n];
                 }
             }
             else
             {
                 for (int n = 0; n < SeriesList.Count; n++)
                 {
-                    if (SeriesList[n].Minimum < values[n])
-                    {
-                        SeriesList[n].Minimum = values[n];
-                    }
-                    if (SeriesList[n].Maximum > values[n])
+                    if (SeriesList[n].Maximum < values[n])
                     {
                         SeriesList[n].Maximum = values[n];
+                    }
+                    if (SeriesList[n].Minimum > values[n])
+                    {
+                        SeriesList[n].Minimum = values[n];
                     }
                 }
             }
@@ -72,19 +72,19 @@ public partial class ChartControl : Control {
             int num2 = 2 * LabelStep;
             for (int i = 0; i < num; i++)
             {
-                SeriesList[i].XOffsets.Add(values[i]);
+                SeriesList[i].Samples.Add(values[i]);
             }
-            // d may be null. One label is added per sample, so Labels stays aligned with XOffsets.
+            // d may be null. One label is added per sample, so Labels stays aligned with Samples.
             Labels.Add(label);
-            sampleCount = SeriesList[0].XOffsets.Count;
+            sampleCount = SeriesList[0].Samples.Count;
             if (LabelStep != 1)
             {
                 num2 = 2 * LabelStep;
                 for (int j = 0; j < num; j++)
                 {
-                    SeriesList[j].YOffsets.Add(values[j]);
+                    SeriesList[j].PendingSamples.Add(values[j]);
                 }
-                int count = SeriesList[0].YOffsets.Count;
+                int count = SeriesList[0].PendingSamples.Count;
                 double num3 = 0d;
                 double num4 = 0d;
                 int maxIndex = 0;
@@ -102,9 +102,9 @@ public partial class ChartControl : Control {
                     {
                         for (int l = 0; l < num; l++)
                         {
-                            for (int m = 0; m < SeriesList[l].YOffsets.Count; m++)
+                            for (int m = 0; m < SeriesList[l].PendingSamples.Count; m++)
                             {
-                                double value = SeriesList[l].YOffsets[m];
+                                double value = SeriesList[l].PendingSamples[m];
                                 if (m % num2 == 0)
                                 {
                                     num3 = value;
@@ -128,20 +128,20 @@ public partial class ChartControl : Control {
                                     // in time order.
                                     if (maxIndex > minIndex)
                                     {
-                                        SeriesList[l].YCoordinates.Add(num4);
-                                        SeriesList[l].YCoordinates.Add(num3);
+                                        SeriesList[l].Points.Add(num4);
+                                        SeriesList[l].Points.Add(num3);
                                     }
                                     else
                                     {
-                                        SeriesList[l].YCoordinates.Add(num3);
-                                        SeriesList[l].YCoordinates.Add(num4);
+                                        SeriesList[l].Points.Add(num3);
+                                        SeriesList[l].Points.Add(num4);
                                     }
                                 }
                             }
-                            SeriesList[l].YOffsets.Clear();
+                            SeriesList[l].PendingSamples.Clear();
                         }
                     }
-                    ItemCount = SeriesList[0].YCoordinates.Count;
+                    ItemCount = SeriesList[0].Points.Count;
                     // For example, 4 items at ItemInterval 5 give ScrollMaximum (4 - 1) * 5 + 1 = 16.
                     ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
                     UpdateScrollOffset(2);
@@ -158,9 +158,9 @@ public partial class ChartControl : Control {
                 {
                     for (int k = 0; k < num; k++)
                     {
-                        SeriesList[k].YCoordinates.Add(values[k]);
+                        SeriesList[k].Points.Add(values[k]);
                     }
-                    ItemCount = SeriesList[0].YCoordinates.Count;
+                    ItemCount = SeriesList[0].Points.Count;
                     ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
                     UpdateScrollOffset(1);
                 }

@@ -74,39 +74,39 @@ public partial class ChartControl : Control
             if (showLeftHead && showYLabels)
             {
                Limits2 axis = Axes[index];
-               // The first decrement brings value onto a multiple of Seed. For example, Count 23
-               // with Seed 10 gives step 3, so labels fall at 20, 10, 0. Count -23 gives step 7,
-               // so labels fall at -30, -40.
-               step = (uint)AbsoluteInt(axis.Count) % axis.Seed;
+               // The first decrement brings value onto a multiple of LabelInterval. For example,
+               // TopLabel 23 with LabelInterval 10 gives step 3, so labels fall at 20, 10, 0.
+               // TopLabel -23 gives step 7, so labels fall at -30, -40.
+               step = (uint)AbsoluteInt(axis.TopLabel) % axis.LabelInterval;
                if (step == 0u)
                {
-                  step = axis.Seed;
+                  step = axis.LabelInterval;
                }
-               else if (axis.Count > 0)
+               else if (axis.TopLabel > 0)
                {
-                  if (axis.Count < (long)(ulong)axis.Seed)
+                  if (axis.TopLabel < (long)(ulong)axis.LabelInterval)
                   {
-                     step = (uint)axis.Count;
+                     step = (uint)axis.TopLabel;
                   }
                }
-               else if (axis.Count > -(long)(ulong)axis.Seed)
+               else if (axis.TopLabel > -(long)(ulong)axis.LabelInterval)
                {
-                  step = (uint)((long)(ulong)axis.Seed - -axis.Count);
+                  step = (uint)((long)(ulong)axis.LabelInterval - -axis.TopLabel);
                }
                else
                {
-                  step = axis.Seed - step;
+                  step = axis.LabelInterval - step;
                }
 
-               value = axis.Count;
-               // Labels run downward from Count until value drops below axis.Step.
-               while (value >= axis.Step)
+               value = axis.TopLabel;
+               // Labels run downward from TopLabel until value drops below axis.BottomLabel.
+               while (value >= axis.BottomLabel)
                {
-                  // Only multiples of Seed get a tick and a label. Once one is reached, step
-                  // becomes Seed, so every later value stays on a multiple.
-                  if (value % (long)(ulong)axis.Seed == 0L)
+                  // Only multiples of LabelInterval get a tick and a label. Once one is reached,
+                  // step becomes LabelInterval, so every later value stays on a multiple.
+                  if (value % (long)(ulong)axis.LabelInterval == 0L)
                   {
-                     step = axis.Seed;
+                     step = axis.LabelInterval;
                      // This maps UpperLimit to top and LowerLimit to top + axisHeight - 1,
                      // rounding up. For example, limits 0..100 with axisHeight 95 put value 50 at
                      // top + 47.
@@ -370,9 +370,9 @@ public partial class ChartControl : Control
       int position = 0;
       Series series = new Series();
       series.XCoordinates = new List<double>();
-      series.YCoordinates = new List<double>();
-      series.XOffsets = new List<double>();
-      series.YOffsets = new List<double>();
+      series.Points = new List<double>();
+      series.Samples = new List<double>();
+      series.PendingSamples = new List<double>();
       series.Label = label;
       // If the label is empty once these substrings are removed, a numbered default is used. The
       // count is read before Add, so the number is the new series' zero-based index.
@@ -389,7 +389,7 @@ public partial class ChartControl : Control
       {
          axisIndex = 0;
       }
-      series.Index = axisIndex;
+      series.AxisIndex = axisIndex;
       SeriesList.Add(series);
       position = SeriesList.Count - 1;
       if (seriesAdded != null)

@@ -72,30 +72,30 @@ public partial class ChartControl : Control
 			for (int seriesIndex = 0; seriesIndex < SeriesList.Count; seriesIndex++)
 			{
 				Series series = SeriesList[seriesIndex];
-				if (series.Index != axisIndex)
+				if (series.AxisIndex != axisIndex)
 				{
 					continue;
 				}
 				// The first enabled series seeds the bounds. After that, upper keeps the largest
-				// Minimum and lower keeps the smallest Maximum.
+				// Maximum and lower keeps the smallest Minimum.
 				if (first)
 				{
 					if (series.Enabled)
 					{
-						upper = series.Minimum;
-						lower = series.Maximum;
+						upper = series.Maximum;
+						lower = series.Minimum;
 						first = false;
 					}
 				}
 				else if (series.Enabled)
 				{
-					if (upper < series.Minimum)
+					if (upper < series.Maximum)
 					{
-						upper = series.Minimum;
+						upper = series.Maximum;
 					}
-					if (lower > series.Maximum)
+					if (lower > series.Minimum)
 					{
-						lower = series.Maximum;
+						lower = series.Minimum;
 					}
 				}
 			}

@@ -236,7 +236,7 @@ public partial class ChartControl : Control
             }
         }
 
-        if (!allowHorizontalZoom || SeriesList.Count == 0 || SeriesList[0].XOffsets.Count == 0)
+        if (!allowHorizontalZoom || SeriesList.Count == 0 || SeriesList[0].Samples.Count == 0)
         {
             base.OnMouseWheel(b);
             return;
@@ -314,7 +314,7 @@ public partial class ChartControl : Control
                     {
                         // LabelStep grows only while it is below a quarter of the first series'
                         // point count.
-                        if (LabelStep < SeriesList[0].XOffsets.Count / 4)
+                        if (LabelStep < SeriesList[0].Samples.Count / 4)
                         {
                             if (!IsPowerOfTwo(LabelStep))
                             {

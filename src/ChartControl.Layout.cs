@@ -95,8 +95,8 @@ public partial class ChartControl : Control
 			{
 				// Labels run from the highest whole value under UpperLimit down to the lowest one
 				// over LowerLimit, kept within plus or minus int.MaxValue as the limits are.
-				axis.Count = (int)Math.Max(-int.MaxValue, Math.Min(int.MaxValue, FloorValue(axis.UpperLimit)));
-				axis.Step = (int)Math.Max(-int.MaxValue, Math.Min(int.MaxValue, CeilingValue(axis.LowerLimit)));
+				axis.TopLabel = (int)Math.Max(-int.MaxValue, Math.Min(int.MaxValue, FloorValue(axis.UpperLimit)));
+				axis.BottomLabel = (int)Math.Max(-int.MaxValue, Math.Min(int.MaxValue, CeilingValue(axis.LowerLimit)));
 				// The interval goes 1, 2, 5, 10, 20, 50 ... until two labels are at least a line of
 				// text apart. For example, 0..100 over 200 px with a 13 px font gives 10.
 				long seed = 1L;
@@ -104,8 +104,8 @@ public partial class ChartControl : Control
 				{
 					seed = seed.ToString()[0] == '2' ? seed / 2L * 5L : seed * 2L;
 				}
-				axis.Seed = (uint)seed;
-				DigitCount = MaxOf(DigitCount, MaxOf(GetLength(axis.Count.ToString()), GetLength(axis.Step.ToString())));
+				axis.LabelInterval = (uint)seed;
+				DigitCount = MaxOf(DigitCount, MaxOf(GetLength(axis.TopLabel.ToString()), GetLength(axis.BottomLabel.ToString())));
 			}
 
 			ComputeVisibleRange();
@@ -196,9 +196,9 @@ public partial class ChartControl : Control
 				Pen gridPen = CreatePen(gridColor, 1f);
 				try
 				{
-					// A line at each multiple of Seed that DrawChart labels, placed as DrawChart
+					// A line at each multiple of LabelInterval that DrawChart labels, placed as DrawChart
 					// places the label.
-					for (long value = (long)FloorValue((double)axis.Count / axis.Seed) * axis.Seed; value >= axis.Step; value -= axis.Seed)
+					for (long value = (long)FloorValue((double)axis.TopLabel / axis.LabelInterval) * axis.LabelInterval; value >= axis.BottomLabel; value -= axis.LabelInterval)
 					{
 						int y = top + (int)CeilingValue((axis.UpperLimit - value) / (axis.UpperLimit - axis.LowerLimit) * (rowHeight - 1));
 						DrawLineCoords(g, gridPen, ContentLeft, y, width, y);
@@ -216,19 +216,19 @@ public partial class ChartControl : Control
 
 			foreach (Series series in SeriesList)
 			{
-				if (!series.Enabled || series.Index != index)
+				if (!series.Enabled || series.AxisIndex != index)
 				{
 					continue;
 				}
 				List<Point> points = new List<Point>();
 				// The count bounds the loop too, since the import thread may be refilling the
 				// coordinates while this paints.
-				for (int i = FirstVisible; i <= LastVisible && i < series.YCoordinates.Count; i++)
+				for (int i = FirstVisible; i <= LastVisible && i < series.Points.Count; i++)
 				{
 					int x = ContentLeft + (i - FirstVisible) * ItemInterval + FirstVisibleX;
 					// Scaled as DrawChart scales its labels. Values far off the axis are held 100000
 					// px away, which the clip hides, so the pixel stays within what GDI+ draws.
-					double offset = CeilingValue((axis.UpperLimit - series.YCoordinates[i]) / (axis.UpperLimit - axis.LowerLimit) * (rowHeight - 1));
+					double offset = CeilingValue((axis.UpperLimit - series.Points[i]) / (axis.UpperLimit - axis.LowerLimit) * (rowHeight - 1));
 					int y = top + (int)Math.Max(-100000d, Math.Min(100000d, offset));
 					// Stairs hold each value until the next item, then step.
 					if (series.Style == LineShape.Stairs && points.Count > 0)

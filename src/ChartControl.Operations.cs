@@ -106,9 +106,9 @@ public partial class ChartControl : Control
 				// Only sample data is cleared; series, colours, ItemInterval and LabelStep stay.
 				foreach (Series series in this.SeriesList)
 				{
-					series.XOffsets.Clear();
-					series.YCoordinates.Clear();
-					series.YOffsets.Clear();
+					series.Samples.Clear();
+					series.Points.Clear();
+					series.PendingSamples.Clear();
 				}
 				this.elapsedTicks = 0L;
 				this.ItemCount = 0L;
@@ -346,7 +346,7 @@ public partial class ChartControl : Control
 		// An out-of-range axis index is ignored and nothing is redrawn.
 		if (axisIndex >= 0 && axisIndex < this.Axes.Count)
 		{
-			this.SeriesList[index].Index = axisIndex;
+			this.SeriesList[index].AxisIndex = axisIndex;
 			this.ArrangeItems(false);
 		}
 	}

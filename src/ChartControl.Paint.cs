@@ -25,10 +25,10 @@ public partial class ChartControl : Control
             if (GetHeight(this) < Axes.Count * 10 + (Axes.Count - 1) * 8 + ContentTop + BottomMargin)
             {
                 // Indices are reset before the channel count drops to 1, so every later
-                // Axes[series.Index] lookup still finds an axis.
+                // Axes[series.AxisIndex] lookup still finds an axis.
                 foreach (Series series in SeriesList)
                 {
-                    series.Index = 0;
+                    series.AxisIndex = 0;
                 }
                 ChannelCount = 1;
 
@@ -125,17 +125,17 @@ public partial class ChartControl : Control
                 continue;
             }
 
-            Limits2 axis = Axes[series.Index];
+            Limits2 axis = Axes[series.AxisIndex];
             // The plot height, minus the gaps, is split evenly across the axes.
             int axisHeight = (GetHeight(this) - ContentTop - BottomMargin - (Axes.Count - 1) * 8) / Axes.Count;
             // The value is scaled between the axis limits, with UpperLimit at the top of its axis
             // band.
-            long pointY = ContentTop + series.Index * axisHeight + series.Index * 8 + (long)CeilingValue(((double)axis.UpperLimit - series.YCoordinates[PointerItem]) / (axis.UpperLimit - axis.LowerLimit) * (axisHeight - 1));
+            long pointY = ContentTop + series.AxisIndex * axisHeight + series.AxisIndex * 8 + (long)CeilingValue(((double)axis.UpperLimit - series.Points[PointerItem]) / (axis.UpperLimit - axis.LowerLimit) * (axisHeight - 1));
             bool isNear = AbsoluteLong(MouseLocation.Y - pointY) < 20L;
 
             if (fits | isNear)
             {
-                double value = series.YCoordinates[PointerItem];
+                double value = series.Points[PointerItem];
                 ValueBoxRows.Add(new Annotation(ConcatFour(Module.ca<string>(-958184401), series.Label, Module.ca<string>(-389607384), value.ToString()), true, series.Tint, isNear));
                 // Annotations[0] is the header and series rows follow it, so RowIndex + 1 is the
                 // row just added. The later rows use offsets +2, +3 and +4.
@@ -274,8 +274,8 @@ public partial class ChartControl : Control
             boxY = GetHeight(this) - BottomMargin - BoxHeight;
         }
 
-        overlay.LastPoint = new Point(boxX, boxY);
-        overlay.OriginPoint = MouseLocation;
+        overlay.BoxLocation = new Point(boxX, boxY);
+        overlay.PointerLocation = MouseLocation;
         overlay.Bounds = new Rectangle(boxX, boxY, BoxWidth, BoxHeight);
         overlay.Annotations = ValueBoxRows;
 
@@ -301,20 +301,20 @@ public partial class ChartControl : Control
         foreach (Annotation annotation in overlay.Annotations)
         {
             // Rows are stacked one font height apart, inside a 5 px padding.
-            using (SolidBrush textBrush = CreateBrush(overlay.BorderColor))
+            using (SolidBrush textBrush = CreateBrush(overlay.TextColor))
             {
-                DrawText(g, annotation.Text, GetControlFont(this), textBrush, (PointF)new Point(5 + overlay.LastPoint.X, 5 + overlay.LastPoint.Y + counter * GetFontHeight(GetControlFont(this))));
+                DrawText(g, annotation.Text, GetControlFont(this), textBrush, (PointF)new Point(5 + overlay.BoxLocation.X, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this))));
             }
-            if (annotation.IsActive)
+            if (annotation.HasSwatch)
             {
                 using (Pen linePen = CreatePen(annotation.Highlight, 6f))
                 {
-                    DrawLineSegment(g, linePen, new Point(5 + overlay.LastPoint.X + (int)GetFontSize(GetControlFont(this)), 5 + overlay.LastPoint.Y + counter * GetFontHeight(GetControlFont(this)) + 6), new Point(5 + overlay.LastPoint.X + (int)GetFontSize(GetControlFont(this)) + 15, 5 + overlay.LastPoint.Y + counter * GetFontHeight(GetControlFont(this)) + 6));
+                    DrawLineSegment(g, linePen, new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)), 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6), new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)) + 15, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6));
                 }
             }
 
             //if the row is locked, paint the marker
-            if (annotation.IsLocked)
+            if (annotation.IsNearPointer)
             {
                 using (SolidBrush markerBrush = CreateBrush(annotation.Highlight))
                 {
@@ -324,13 +324,13 @@ public partial class ChartControl : Control
                     PointF[] points = new PointF[3];
 
                     //first triangle point
-                    points[0] = (PointF)new Point(5 + overlay.LastPoint.X + (int)GetFontSize(GetControlFont(this)) - 3, 5 + overlay.LastPoint.Y + counter * GetFontHeight(GetControlFont(this)) + 6 - 3);
+                    points[0] = (PointF)new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)) - 3, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6 - 3);
 
                     //second triangle points
-                    points[1] = (PointF)new Point(5 + overlay.LastPoint.X + (int)GetFontSize(GetControlFont(this)) - 3, 5 + overlay.LastPoint.Y + counter * GetFontHeight(GetControlFont(this)) + 6 + 3);
+                    points[1] = (PointF)new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)) - 3, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6 + 3);
 
                     //third triangle points
-                    points[2] = (PointF)new Point(5 + overlay.LastPoint.X + (int)GetFontSize(GetControlFont(this)) - 9, 5 + overlay.LastPoint.Y + counter * GetFontHeight(GetControlFont(this)) + 6);
+                    points[2] = (PointF)new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)) - 9, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6);
 
                     // Draw polygon to screen.
                     FillPolygon(g, markerBrush, points);

@@ -39,13 +39,13 @@ public partial class ChartControl : Control
 			}
 			// Summed as long so the check cannot overflow; a batch is refused once the stored
 			// count per series would reach int.MaxValue.
-			if ((long)SeriesList[0].XOffsets.Count + (long)count >= int.MaxValue)
+			if ((long)SeriesList[0].Samples.Count + (long)count >= int.MaxValue)
 			{
 				return "Error 5";
 			}
 			if (labels == null)
 			{
-				// Null labels keep Labels the same length as XOffsets.
+				// Null labels keep Labels the same length as Samples.
 				labels = new string[count].ToList();
 			}
 			else if (labels.Count != count)
@@ -68,21 +68,21 @@ public partial class ChartControl : Control
 			{
 				for (int i = 0; i < SeriesList.Count; i++)
 				{
-					SeriesList[i].Minimum = MaxOfValues(values[i]);
-					SeriesList[i].Maximum = MinOfValues(values[i]);
+					SeriesList[i].Maximum = MaxOfValues(values[i]);
+					SeriesList[i].Minimum = MinOfValues(values[i]);
 				}
 			}
 			else
 			{
 				for (int i = 0; i < SeriesList.Count; i++)
 				{
-					if (SeriesList[i].Minimum < MaxOfValues(values[i]))
+					if (SeriesList[i].Maximum < MaxOfValues(values[i]))
 					{
-						SeriesList[i].Minimum = MaxOfValues(values[i]);
+						SeriesList[i].Maximum = MaxOfValues(values[i]);
 					}
-					if (SeriesList[i].Maximum > MinOfValues(values[i]))
+					if (SeriesList[i].Minimum > MinOfValues(values[i]))
 					{
-						SeriesList[i].Maximum = MinOfValues(values[i]);
+						SeriesList[i].Minimum = MinOfValues(values[i]);
 					}
 				}
 			}
@@ -94,7 +94,7 @@ public partial class ChartControl : Control
 			{
 				for (int i = 0; i < seriesCount; i++)
 				{
-					SeriesList[i].XOffsets.AddRange(values[i]);
+					SeriesList[i].Samples.AddRange(values[i]);
 				}
 				Labels.AddRange(labels);
 			}
@@ -106,7 +106,7 @@ public partial class ChartControl : Control
 				return "Error 7";
 			}
 			// Counts every raw point stored per series, not just those still pending.
-			sampleCount = SeriesList[0].XOffsets.Count;
+			sampleCount = SeriesList[0].Samples.Count;
 			if (LabelStep == 1)
 			{
 				if (autoFitX)
@@ -119,7 +119,7 @@ public partial class ChartControl : Control
 					{
 						for (int i = 0; i < seriesCount; i++)
 						{
-							SeriesList[i].YCoordinates.AddRange(values[i]);
+							SeriesList[i].Points.AddRange(values[i]);
 						}
 					}
 					catch (Exception)
@@ -127,7 +127,7 @@ public partial class ChartControl : Control
 						ClearSamples();
 						return "Error 8";
 					}
-					ItemCount = SeriesList[0].YCoordinates.Count;
+					ItemCount = SeriesList[0].Points.Count;
 					// E.g. ItemCount 5 with ItemInterval 3 gives ScrollMaximum 13.
 					ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
 					UpdateScrollOffset(count);
@@ -142,7 +142,7 @@ public partial class ChartControl : Control
 				{
 					for (int i = 0; i < seriesCount; i++)
 					{
-						SeriesList[i].YOffsets.AddRange(values[i]);
+						SeriesList[i].PendingSamples.AddRange(values[i]);
 					}
 				}
 				catch (Exception)
@@ -150,7 +150,7 @@ public partial class ChartControl : Control
 					ClearSamples();
 					return "Error 9";
 				}
-				int pending = SeriesList[0].YOffsets.Count;
+				int pending = SeriesList[0].PendingSamples.Count;
 				double max = 0d;
 				double min = 0d;
 				int maxIndex = 0;
@@ -158,7 +158,7 @@ public partial class ChartControl : Control
 				if (pending >= step)
 				{
 					// Only whole groups are reduced, e.g. pending 14, step 6 gives consumed 12;
-					// the last 2 points stay in YOffsets for the next batch.
+					// the last 2 points stay in PendingSamples for the next batch.
 					int consumed = step * (pending / step);
 					// If autofit is on and the new pairs would pass ContentWidth, the layout is
 					// rebuilt instead of appending.
@@ -170,9 +170,9 @@ public partial class ChartControl : Control
 					{
 						for (int s = 0; s < seriesCount; s++)
 						{
-							for (int k = 0; k < SeriesList[s].YOffsets.Count; k++)
+							for (int k = 0; k < SeriesList[s].PendingSamples.Count; k++)
 							{
-								double value = SeriesList[s].YOffsets[k];
+								double value = SeriesList[s].PendingSamples[k];
 								if (k % step == 0)
 								{
 									max = value;
@@ -202,20 +202,20 @@ public partial class ChartControl : Control
 									// the drawn line keeps its shape; a tie puts max first.
 									if (maxIndex <= minIndex)
 									{
-										SeriesList[s].YCoordinates.Add(max);
-										SeriesList[s].YCoordinates.Add(min);
+										SeriesList[s].Points.Add(max);
+										SeriesList[s].Points.Add(min);
 									}
 									else
 									{
-										SeriesList[s].YCoordinates.Add(min);
-										SeriesList[s].YCoordinates.Add(max);
+										SeriesList[s].Points.Add(min);
+										SeriesList[s].Points.Add(max);
 									}
 								}
 							}
-							SeriesList[s].YOffsets.RemoveRange(0, consumed);
+							SeriesList[s].PendingSamples.RemoveRange(0, consumed);
 						}
 					}
-					ItemCount = SeriesList[0].YCoordinates.Count;
+					ItemCount = SeriesList[0].Points.Count;
 					ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
 					UpdateScrollOffset(2 * (pending / step));
 				}
@@ -310,16 +310,16 @@ public partial class ChartControl : Control
 				int index = 0;
 				for (int seriesIndex = 0; seriesIndex < SeriesList.Count; seriesIndex++)
 				{
-					SeriesList[seriesIndex].YCoordinates.Clear();
+					SeriesList[seriesIndex].Points.Clear();
 					if (LabelStep == 1)
 					{
-						SeriesList[seriesIndex].YCoordinates.AddRange(SeriesList[seriesIndex].XOffsets);
-						SeriesList[seriesIndex].YOffsets.Clear();
+						SeriesList[seriesIndex].Points.AddRange(SeriesList[seriesIndex].Samples);
+						SeriesList[seriesIndex].PendingSamples.Clear();
 						continue;
 					}
 					step = 2 * LabelStep;
 					index = 0;
-					foreach (double value in SeriesList[seriesIndex].XOffsets)
+					foreach (double value in SeriesList[seriesIndex].Samples)
 					{
 						if (index % step == 0)
 						{
@@ -345,24 +345,24 @@ public partial class ChartControl : Control
 						{
 							if (maxIndex <= minIndex)
 							{
-								SeriesList[seriesIndex].YCoordinates.Add(max);
-								SeriesList[seriesIndex].YCoordinates.Add(min);
+								SeriesList[seriesIndex].Points.Add(max);
+								SeriesList[seriesIndex].Points.Add(min);
 							}
 							else
 							{
-								SeriesList[seriesIndex].YCoordinates.Add(min);
-								SeriesList[seriesIndex].YCoordinates.Add(max);
+								SeriesList[seriesIndex].Points.Add(min);
+								SeriesList[seriesIndex].Points.Add(max);
 							}
 						}
 						index++;
 					}
-					// The tail of XOffsets not yet reduced is copied back into YOffsets, e.g.
+					// The tail of Samples not yet reduced is copied back into PendingSamples, e.g.
 					// sampleCount 14, step 6 gives GetRange(12, 2).
 					int fullLength = step * (int)(sampleCount / step);
 					int remainder = (int)sampleCount % step;
-					SeriesList[seriesIndex].YOffsets = SeriesList[seriesIndex].XOffsets.GetRange(fullLength, remainder);
+					SeriesList[seriesIndex].PendingSamples = SeriesList[seriesIndex].Samples.GetRange(fullLength, remainder);
 				}
-				ItemCount = SeriesList[0].YCoordinates.Count;
+				ItemCount = SeriesList[0].Points.Count;
 				ScrollMaximum = (ItemCount - 1L) * ItemInterval + 1L;
 			}
 			catch (Exception)

@@ -7,13 +7,13 @@ public class Limits2
 
 	public double LowerLimit = -10.0;
 
-	public uint Seed;
+	public uint LabelInterval;
 
 	public double Amplitude;
 
-	public int Count;
+	public int TopLabel;
 
-	public int Step;
+	public int BottomLabel;
 
 	public uint Mask;
 }

@@ -292,8 +292,8 @@ public partial class MainWindow : Window
 		List<List<double>> values = new List<List<double>>();
 		foreach (Series series in chartControl.SeriesList)
 		{
-			cutChart.AddSeries(series.Label, series.Tint, series.Style, series.Enabled, series.Index);
-			values.Add(series.XOffsets.GetRange(first, count));
+			cutChart.AddSeries(series.Label, series.Tint, series.Style, series.Enabled, series.AxisIndex);
+			values.Add(series.Samples.GetRange(first, count));
 		}
 		cutChart.PopulateSeries(values, chartControl.UseInputAsXAxis ? chartControl.Labels.GetRange(first, count) : null);
 		cutChart.FitToWidth();

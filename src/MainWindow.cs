@@ -205,9 +205,9 @@ public partial class MainWindow : Window
 		this.chartControl.ChannelCount = axisIndices.Count + 1;
 		for (int k = 0; k < this.chartControl.SeriesList.Count; k++)
 		{
-			// The series axis (Index) mirrors each channel's AxisIndex, so channels and SeriesList
+			// The series axis (AxisIndex) mirrors each channel's AxisIndex, so channels and SeriesList
 			// must have the same order and length.
-			this.chartControl.SeriesList[k].Index = this.channels[k].AxisIndex;
+			this.chartControl.SeriesList[k].AxisIndex = this.channels[k].AxisIndex;
 		}
 		this.chartControl.ResetAxisLimits();
 		this.chartControl.FitAxes();
@@ -224,7 +224,7 @@ public partial class MainWindow : Window
 		this.chartControl.ChannelCount = this.chartControl.SeriesList.Count;
 		for (int i = 0; i < this.chartControl.SeriesList.Count; i++)
 		{
-			this.chartControl.SeriesList[i].Index = i;
+			this.chartControl.SeriesList[i].AxisIndex = i;
 			this.channels[i].AxisIndex = i;
 		}
 		this.chartControl.ResetAxisLimits();
@@ -236,7 +236,7 @@ public partial class MainWindow : Window
 		// Puts every series on axis 0, sharing one axis.
 		for (int i = 0; i < this.chartControl.SeriesList.Count; i++)
 		{
-			this.chartControl.SeriesList[i].Index = 0;
+			this.chartControl.SeriesList[i].AxisIndex = 0;
 			this.channels[i].AxisIndex = 0;
 		}
 		this.chartControl.ChannelCount = 1;

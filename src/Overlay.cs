@@ -16,9 +16,9 @@ public class Overlay
 
 	public Point EndPoint = Point.Empty;
 
-	public Point LastPoint = Point.Empty;
+	public Point BoxLocation = Point.Empty;
 
-	public Point OriginPoint = Point.Empty;
+	public Point PointerLocation = Point.Empty;
 
-	public Color BorderColor = Color.White;
+	public Color TextColor = Color.White;
 }

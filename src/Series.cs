@@ -5,11 +5,11 @@ public class Series
 {
 	public List<double> XCoordinates;
 
-	public List<double> YCoordinates;
+	public List<double> Points;
 
-	public List<double> XOffsets;
+	public List<double> Samples;
 
-	public List<double> YOffsets;
+	public List<double> PendingSamples;
 
 	public string Label;
 
@@ -19,13 +19,12 @@ public class Series
 
 	public bool Enabled;
 
-	public int Index;
+	public int AxisIndex;
 
 	/// <summary>
-	/// Both limits stay 0.0 until assigned. Minimum holds the largest value stored and Maximum the
-	/// smallest: PopulateSeries and AddSample write them so, and FitAxesToData reads them so.
+	/// The largest and the smallest value stored; both stay 0.0 until assigned.
 	/// </summary>
-	public double Minimum;
-
 	public double Maximum;
+
+	public double Minimum;
 }

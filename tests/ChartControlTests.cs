@@ -113,12 +113,12 @@ public class ChartControlTests
 
         c.SetAxisLimits(0, 1000.5, -20.5);
         Limits2 axis = c.Axes[0];
-        Assert.Equal(new[] { 1000, -20, 4 }, new[] { axis.Count, axis.Step, c.Digits });
+        Assert.Equal(new[] { 1000, -20, 4 }, new[] { axis.TopLabel, axis.BottomLabel, c.Digits });
         // Labels are at least one text line apart and, stepping 1-2-5, under 2.5 lines.
-        double spacing = axis.Seed * 359 / 1021d;
+        double spacing = axis.LabelInterval * 359 / 1021d;
         Assert.InRange(spacing, c.Font.Height, 2.5 * c.Font.Height);
         c.SetAxisLimits(0, 0.5, -0.5);
-        Assert.Equal(1u, axis.Seed);
+        Assert.Equal(1u, axis.LabelInterval);
     }
 
     [Fact]
@@ -152,7 +152,7 @@ public class ChartControlTests
         var handle = c.Handle;
         c.Mouse("move", MouseButtons.None, 70, 205);
         var rows = (List<Annotation>)typeof(ChartControl).GetField("ValueBoxRows", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c);
-        Assert.Contains(rows, r => r.IsActive && r.Text.Contains("series number 0") && r.Text.EndsWith("15"));
+        Assert.Contains(rows, r => r.HasSwatch && r.Text.Contains("series number 0") && r.Text.EndsWith("15"));
         Color box = Draw(c).GetPixel(83, 227);
         Assert.True(box.R > 60 && box.R < 90 && box.G > 40 && box.G < 60);
         c.ShowValuesOnHover = false;
@@ -266,7 +266,7 @@ public class ChartControlTests
         Assert.Equal("Error 6", c.PopulateSeries(new List<List<double>> { L(1), L(2) }, new List<string> { "a", "b" }));
         c.IsOpen = false;
         Assert.Equal("", c.PopulateSeries(new List<List<double>> { L(1), L(2) }));
-        Assert.Equal(3, c.SeriesList[1].XOffsets.Count);
+        Assert.Equal(3, c.SeriesList[1].Samples.Count);
         Assert.Equal(3, c.Labels.Count);
     }
 
@@ -277,8 +277,8 @@ public class ChartControlTests
         c.AddSeries("s", Color.Lime);
         // Groups of 10: even groups peak before their trough, odd ones after.
         c.PopulateSeries(new List<List<double>> { Enumerable.Range(0, 3000).Select(i => (i / 10 % 2 == 0 ? 1 : -1) * (i % 10 == 3 ? 100d : i % 10 == 7 ? -100d : 0d)).ToList() });
-        Assert.Equal(600, c.SeriesList[0].YCoordinates.Count);
-        Assert.Equal(new double[] { 100, -100, -100, 100 }, c.SeriesList[0].YCoordinates.Take(4));
+        Assert.Equal(600, c.SeriesList[0].Points.Count);
+        Assert.Equal(new double[] { 100, -100, -100, 100 }, c.SeriesList[0].Points.Take(4));
         Assert.Equal(599, c.Last - c.First);
     }
 
@@ -338,7 +338,7 @@ public class ChartControlTests
         c.AddSeries("a", Color.Red, LineShape.Line, true, 1);
         c.AddSeries("", Color.Red, LineShape.Line, true, 2);
         Assert.Equal(new[] { "a", Module.ca<string>(117690296) + "1" }, c.SeriesList.Select(s => s.Label));
-        Assert.Equal(new[] { 1, 0 }, c.SeriesList.Select(s => s.Index));
+        Assert.Equal(new[] { 1, 0 }, c.SeriesList.Select(s => s.AxisIndex));
         Assert.Equal(new[] { "a@0", "@1" }, added);
     }
 
@@ -389,10 +389,10 @@ public class ChartControlTests
     {
         var c = Filled(3, 1, i => i, i => -i);
         Assert.Equal("", c.AddSample(new List<double> { 7, -7 }, "x"));
-        Assert.Equal(new double[] { 0, 1, 2, 7 }, c.SeriesList[0].YCoordinates);
-        Assert.Equal(new double[] { 0, -1, -2, -7 }, c.SeriesList[1].YCoordinates);
+        Assert.Equal(new double[] { 0, 1, 2, 7 }, c.SeriesList[0].Points);
+        Assert.Equal(new double[] { 0, -1, -2, -7 }, c.SeriesList[1].Points);
         Assert.Equal("x", c.Labels[3]);
         Assert.Equal("Dimension error B and Out_Data.Count!", c.AddSample(new List<double> { 1 }));
-        Assert.Equal(4, c.SeriesList[0].XOffsets.Count);
+        Assert.Equal(4, c.SeriesList[0].Samples.Count);
     }
 }
