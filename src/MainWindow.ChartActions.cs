@@ -17,9 +17,9 @@ public partial class MainWindow : Window
     /// </summary>
     private sealed partial class ChartActions
     {
-        public string Caption;
+        public string FileName;
         public MainWindow Owner;
-        public bool Flag;
+        public bool IsPasted;
         /// <summary>
         /// Adds one channel drawn in the first palette colour on axis 0, then fills the chart from
         /// the rows already held. Unlike the per-column builders it appends no row list, so
@@ -142,23 +142,23 @@ public partial class MainWindow : Window
         }
 
         /// <summary>
-        /// When Flag is set, a fixed title is shown. Otherwise the title is a prefix followed by
-        /// Caption. A null Caption concatenates as empty, which leaves only the prefix.
+        /// When IsPasted is set, a fixed title is shown. Otherwise the title is a prefix followed by
+        /// FileName. A null FileName concatenates as empty, which leaves only the prefix.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)] internal void SetCaption()
         {
-            if (Flag)
+            if (IsPasted)
                 SetTitle(Module.bw<string>(1875349073));
             else
-                SetTitle(ConcatText(Module.bx<string>(381343758), Caption));
+                SetTitle(ConcatText(Module.bx<string>(381343758), FileName));
         }
 
         /// <summary>
-        /// Only delegates to the window's ReleaseViewModel. Nothing is redrawn here.
+        /// Only delegates to the window's CloseLoadingWindow. Nothing is redrawn here.
         /// </summary>
-        internal void RefreshChart()
+        internal void CloseLoadingWindow()
         {
-            Owner.ReleaseViewModel();
+            Owner.CloseLoadingWindow();
         }
 
         internal static FileStream OpenFile(string path, FileMode mode, FileAccess access, FileShare share)

@@ -13,55 +13,55 @@ public partial class MainWindow : Window
 {
 	internal MainWindow MainWindowInstance;
 	internal Grid rootGrid;
-	internal Grid chartGrid;
+	internal Grid bodyGrid;
 	internal Grid sideGrid;
 	internal Menu mainMenu;
 	internal MenuItem fileMenuItem;
-	internal MenuItem editMenuItem;
+	internal MenuItem openMenuItem;
 	internal MenuItem viewMenuItem;
-	internal MenuItem displayMenuItem;
-	internal MenuItem columnMenuItem;
+	internal MenuItem importMenuItem;
+	internal MenuItem indexColumnMenuItem;
 	internal Grid dataGrid;
-	internal ListView columnListView;
-	internal MenuItem selectAllMenuItem;
+	internal ListView indexColumnList;
+	internal MenuItem firstRowNamesMenuItem;
 	internal TextBlock statusText;
 	internal Grid headerGrid;
 	internal Grid footerGrid;
-	internal ListView columnList;
-	internal MenuItem exportMenuItem;
-	internal MenuItem importMenuItem;
-	internal ComboBox axisComboBox;
-	internal MenuItem zoomMenuItem;
-	internal MenuItem resetZoomMenuItem;
+	internal ListView dataColumnList;
+	internal MenuItem oneCurveMenuItem;
+	internal MenuItem manualAssignMenuItem;
+	internal ComboBox hexTypeComboBox;
+	internal MenuItem autoAdaptMenuItem;
+	internal MenuItem newMenuItem;
+	internal MenuItem hexModeMenuItem;
+	internal MenuItem topHeadMenuItem;
+	internal MenuItem yLabelsMenuItem;
+	internal MenuItem leftHeadMenuItem;
+	internal MenuItem bottomHeadMenuItem;
+	internal MenuItem xLabelsMenuItem;
+	internal MenuItem scrollBarMenuItem;
 	internal MenuItem gridMenuItem;
-	internal MenuItem bioMenuItem;
-	internal MenuItem bisMenuItem;
-	internal MenuItem bipMenuItem;
-	internal MenuItem biqMenuItem;
-	internal MenuItem bitMenuItem;
-	internal MenuItem birMenuItem;
-	internal MenuItem bjiMenuItem;
-	internal MenuItem biuvMenuItem;
-	internal MenuItem biwxMenuItem;
-	internal MenuItem biiMenuItem;
-	internal MenuItem bihMenuItem;
-	internal MenuItem hValSegMenuItem;
-	internal MenuItem fallbackMenuItem;
-	internal MenuItem mouseValMenuItem;
+	internal MenuItem panMenuItem;
+	internal MenuItem zoomMenuItem;
+	internal MenuItem rightClickCutMenuItem;
+	internal MenuItem valuesOnHoverMenuItem;
+	internal MenuItem aboutMenuItem;
+	internal MenuItem versionMenuItem;
+	internal MenuItem licenceMenuItem;
 	internal StackPanel statusPanel;
 	internal Label labelVersion;
 	internal Label labelUser;
 	internal Label labelStatus;
-	internal Grid loadingGrid;
+	internal Grid chartGrid;
 	internal RowDefinition chartRow;
-	internal Grid chartHostGrid;
-	internal ImageSlideshow chartHost;
+	internal Grid adGrid;
+	internal ImageSlideshow adSlideshow;
 	internal Grid overlayGrid;
 	internal Grid legendGrid;
 	internal Grid axisGrid;
 	internal Grid dialogGrid;
 	internal ListView ChannelList;
-	internal MenuItem ToggleAllMenuItem;
+	internal MenuItem OneAtATimeMenuItem;
 	internal Grid hostGrid;
 	internal System.Windows.Forms.Integration.WindowsFormsHost formsHost;
 
@@ -74,7 +74,7 @@ public partial class MainWindow : Window
 		LicenseCode = string.Empty;
 		ServerUrl = string.Empty;
 		InstallPath = string.Empty;
-		instanceCount = 0;
+		cutWindowCount = 0;
 	}
 
 	/// <summary>
@@ -84,112 +84,112 @@ public partial class MainWindow : Window
 	private void InitializeComponent()
 	{
 		MainWindowInstance = this;
-		Closed += OnSelectionChanged;
+		Closed += OnMainWindowClosed;
 		Loaded += OnWindowLoaded;
 		PreviewKeyDown += HandlePasteShortcut;
 		Closing += OnWindowClosing;
 
 		rootGrid = new Grid();
 		Content = rootGrid;
-		chartGrid = new Grid();
+		bodyGrid = new Grid();
 		sideGrid = new Grid();
 		mainMenu = new Menu();
 		fileMenuItem = new MenuItem();
-		editMenuItem = new MenuItem();
-		editMenuItem.Click += OnOpenFileClick;
+		openMenuItem = new MenuItem();
+		openMenuItem.Click += OnOpenFileClick;
 		viewMenuItem = new MenuItem();
-		displayMenuItem = new MenuItem();
-		columnMenuItem = new MenuItem();
+		importMenuItem = new MenuItem();
+		indexColumnMenuItem = new MenuItem();
 		dataGrid = new Grid();
 
-		columnListView = new ListView();
-		FrameworkElementFactory columnCheck = new FrameworkElementFactory(typeof(CheckBox));
-		columnCheck.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(HandleColumnUnchecked));
-		columnCheck.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IndexColumnCheck"));
-		columnCheck.SetBinding(ContentControl.ContentProperty, new Binding("IndexColumn"));
-		columnListView.ItemTemplate = new DataTemplate { VisualTree = columnCheck };
+		indexColumnList = new ListView();
+		FrameworkElementFactory indexColumnCheck = new FrameworkElementFactory(typeof(CheckBox));
+		indexColumnCheck.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(OnIndexColumnChecked));
+		indexColumnCheck.SetBinding(ToggleButton.IsCheckedProperty, new Binding("IndexColumnCheck"));
+		indexColumnCheck.SetBinding(ContentControl.ContentProperty, new Binding("IndexColumn"));
+		indexColumnList.ItemTemplate = new DataTemplate { VisualTree = indexColumnCheck };
 
-		selectAllMenuItem = new MenuItem();
+		firstRowNamesMenuItem = new MenuItem();
 		statusText = new TextBlock();
 		headerGrid = new Grid();
 		footerGrid = new Grid();
 
-		columnList = new ListView();
-		FrameworkElementFactory indexPanel = new FrameworkElementFactory(typeof(StackPanel));
-		FrameworkElementFactory indexCheck = new FrameworkElementFactory(typeof(CheckBox));
-		indexCheck.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(HandleIndexUnchecked));
-		indexCheck.AddHandler(ToggleButton.UncheckedEvent, new RoutedEventHandler(HandleAxisReset));
-		indexCheck.SetBinding(ToggleButton.IsCheckedProperty, new Binding("DataColumnCheck"));
-		indexCheck.SetBinding(ContentControl.ContentProperty, new Binding("DataColumn"));
+		dataColumnList = new ListView();
+		FrameworkElementFactory dataColumnPanel = new FrameworkElementFactory(typeof(StackPanel));
+		FrameworkElementFactory dataColumnCheck = new FrameworkElementFactory(typeof(CheckBox));
+		dataColumnCheck.AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(OnDataColumnChecked));
+		dataColumnCheck.AddHandler(ToggleButton.UncheckedEvent, new RoutedEventHandler(OnDataColumnUnchecked));
+		dataColumnCheck.SetBinding(ToggleButton.IsCheckedProperty, new Binding("DataColumnCheck"));
+		dataColumnCheck.SetBinding(ContentControl.ContentProperty, new Binding("DataColumn"));
 		FrameworkElementFactory axisNumberBox = new FrameworkElementFactory(typeof(TextBox));
 		axisNumberBox.SetBinding(TextBox.TextProperty, new Binding("DataColumnAxisNum"));
 		axisNumberBox.AddHandler(UIElement.LostFocusEvent, new RoutedEventHandler(RenumberAxisNumbers));
 		axisNumberBox.AddHandler(UIElement.PreviewKeyDownEvent, new KeyEventHandler(HandleEnterKeyNavigation));
-		indexPanel.AppendChild(indexCheck);
-		indexPanel.AppendChild(axisNumberBox);
-		indexPanel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
-		columnList.ItemTemplate = new DataTemplate { VisualTree = indexPanel };
-		columnList.SelectionMode = SelectionMode.Extended;
+		dataColumnPanel.AppendChild(dataColumnCheck);
+		dataColumnPanel.AppendChild(axisNumberBox);
+		dataColumnPanel.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
+		dataColumnList.ItemTemplate = new DataTemplate { VisualTree = dataColumnPanel };
+		dataColumnList.SelectionMode = SelectionMode.Extended;
 
 		MenuItem checkAllItem = new MenuItem();
 		checkAllItem.Header = "Check";
-		checkAllItem.Click += CheckAllColumns;
+		checkAllItem.Click += CheckSelectedColumns;
 		MenuItem uncheckAllItem = new MenuItem();
 		uncheckAllItem.Header = "Uncheck";
-		uncheckAllItem.Click += UncheckAllColumns;
-		columnList.ContextMenu = new ContextMenu();
-		columnList.ContextMenu.Items.Add(checkAllItem);
-		columnList.ContextMenu.Items.Add(uncheckAllItem);
+		uncheckAllItem.Click += UncheckSelectedColumns;
+		dataColumnList.ContextMenu = new ContextMenu();
+		dataColumnList.ContextMenu.Items.Add(checkAllItem);
+		dataColumnList.ContextMenu.Items.Add(uncheckAllItem);
 
-		exportMenuItem = new MenuItem();
-		importMenuItem = new MenuItem();
-		axisComboBox = new ComboBox();
-		zoomMenuItem = new MenuItem();
-		resetZoomMenuItem = new MenuItem();
-		resetZoomMenuItem.Click += OnNewClick;
+		oneCurveMenuItem = new MenuItem();
+		manualAssignMenuItem = new MenuItem();
+		hexTypeComboBox = new ComboBox();
+		autoAdaptMenuItem = new MenuItem();
+		newMenuItem = new MenuItem();
+		newMenuItem.Click += OnNewClick;
+		hexModeMenuItem = new MenuItem();
+		topHeadMenuItem = new MenuItem();
+		topHeadMenuItem.Click += OnTopHeadItemClick;
+		yLabelsMenuItem = new MenuItem();
+		yLabelsMenuItem.Click += OnYLabelsItemClick;
+		leftHeadMenuItem = new MenuItem();
+		leftHeadMenuItem.Click += OnLeftHeadItemClick;
+		bottomHeadMenuItem = new MenuItem();
+		bottomHeadMenuItem.Click += OnBottomHeadItemClick;
+		xLabelsMenuItem = new MenuItem();
+		xLabelsMenuItem.Click += OnXLabelsItemClick;
+		scrollBarMenuItem = new MenuItem();
+		scrollBarMenuItem.Click += OnScrollBarItemClick;
 		gridMenuItem = new MenuItem();
-		bioMenuItem = new MenuItem();
-		bioMenuItem.Click += OnBioItemClick;
-		bisMenuItem = new MenuItem();
-		bisMenuItem.Click += OnBisItemClick;
-		bipMenuItem = new MenuItem();
-		bipMenuItem.Click += OnBipItemClick;
-		biqMenuItem = new MenuItem();
-		biqMenuItem.Click += OnBiqItemClick;
-		bitMenuItem = new MenuItem();
-		bitMenuItem.Click += OnBitItemClick;
-		birMenuItem = new MenuItem();
-		birMenuItem.Click += OnBirItemClick;
-		bjiMenuItem = new MenuItem();
-		bjiMenuItem.Click += OnBjiItemClick;
-		biuvMenuItem = new MenuItem();
-		biuvMenuItem.Click += OnBiuvItemClick;
-		biwxMenuItem = new MenuItem();
-		biwxMenuItem.Click += OnBiwxItemClick;
-		biiMenuItem = new MenuItem();
-		biiMenuItem.Click += OnBiiItemClick;
-		bihMenuItem = new MenuItem();
-		bihMenuItem.Click += OnBihItemClick;
-		hValSegMenuItem = new MenuItem();
-		hValSegMenuItem.Click += OpenViewerWindow;
-		fallbackMenuItem = new MenuItem();
-		fallbackMenuItem.Click += OpenSettingsDialog;
-		mouseValMenuItem = new MenuItem();
-		mouseValMenuItem.Click += OpenProfileDialog;
+		gridMenuItem.Click += OnGridItemClick;
+		panMenuItem = new MenuItem();
+		panMenuItem.Click += OnPanItemClick;
+		zoomMenuItem = new MenuItem();
+		zoomMenuItem.Click += OnZoomItemClick;
+		rightClickCutMenuItem = new MenuItem();
+		rightClickCutMenuItem.Click += OnRightClickCutItemClick;
+		valuesOnHoverMenuItem = new MenuItem();
+		valuesOnHoverMenuItem.Click += OnValuesOnHoverItemClick;
+		aboutMenuItem = new MenuItem();
+		aboutMenuItem.Click += OpenAboutWindow;
+		versionMenuItem = new MenuItem();
+		versionMenuItem.Click += OpenVersionWindow;
+		licenceMenuItem = new MenuItem();
+		licenceMenuItem.Click += OpenLicenceWindow;
 
 		statusPanel = new StackPanel();
 		labelVersion = new Label();
 		labelUser = new Label();
 		labelStatus = new Label();
 
-		loadingGrid = new Grid();
-		loadingGrid.AllowDrop = true;
-		loadingGrid.Background = System.Windows.Media.Brushes.Transparent;
-		loadingGrid.Drop += OnFileDrop;
+		chartGrid = new Grid();
+		chartGrid.AllowDrop = true;
+		chartGrid.Background = System.Windows.Media.Brushes.Transparent;
+		chartGrid.Drop += OnFileDrop;
 		chartRow = new RowDefinition();
-		loadingGrid.RowDefinitions.Add(chartRow);
-		chartHostGrid = new Grid();
-		chartHost = new ImageSlideshow();
+		chartGrid.RowDefinitions.Add(chartRow);
+		adGrid = new Grid();
+		adSlideshow = new ImageSlideshow();
 		overlayGrid = new Grid();
 		legendGrid = new Grid();
 		axisGrid = new Grid();
@@ -221,17 +221,17 @@ public partial class MainWindow : Window
 		Style itemStyle = new Style(typeof(ListViewItem));
 		itemStyle.Setters.Add(new EventSetter(UIElement.PreviewMouseLeftButtonDownEvent, new MouseButtonEventHandler(OnListItemClick)));
 		ChannelList.ItemContainerStyle = itemStyle;
-		columnList.ItemContainerStyle = itemStyle;
+		dataColumnList.ItemContainerStyle = itemStyle;
 
 		MenuItem reindexItem = new MenuItem();
 		reindexItem.Header = "Own axis";
 		reindexItem.Click += ReindexAxes;
 		MenuItem selectAllItem = new MenuItem();
 		selectAllItem.Header = "Show";
-		selectAllItem.Click += OnSelectAllClick;
+		selectAllItem.Click += OnShowSelectedClick;
 		MenuItem deselectAllItem = new MenuItem();
 		deselectAllItem.Header = "Hide";
-		deselectAllItem.Click += OnDeselectAllClick;
+		deselectAllItem.Click += OnHideSelectedClick;
 		MenuItem resetIndicesItem = new MenuItem();
 		resetIndicesItem.Header = "Axis per channel";
 		resetIndicesItem.Click += ResetAxisIndices;
@@ -240,14 +240,14 @@ public partial class MainWindow : Window
 		clearIndicesItem.Click += ClearAxisIndices;
 		MenuItem resetItem = new MenuItem();
 		resetItem.Header = "Show all";
-		resetItem.Click += OnResetClick;
+		resetItem.Click += OnShowAllClick;
 		MenuItem hideAllItem = new MenuItem();
 		hideAllItem.Header = "Hide all";
 		hideAllItem.Click += HideAllChannels;
-		ToggleAllMenuItem = new MenuItem();
-		ToggleAllMenuItem.Header = "One at a time";
-		ToggleAllMenuItem.IsCheckable = true;
-		ToggleAllMenuItem.Click += OnAutoFitToggled;
+		OneAtATimeMenuItem = new MenuItem();
+		OneAtATimeMenuItem.Header = "One at a time";
+		OneAtATimeMenuItem.IsCheckable = true;
+		OneAtATimeMenuItem.Click += OnOneAtATimeToggled;
 		ChannelList.ContextMenu = new ContextMenu();
 		ChannelList.ContextMenu.Items.Add(reindexItem);
 		ChannelList.ContextMenu.Items.Add(selectAllItem);
@@ -256,7 +256,7 @@ public partial class MainWindow : Window
 		ChannelList.ContextMenu.Items.Add(clearIndicesItem);
 		ChannelList.ContextMenu.Items.Add(resetItem);
 		ChannelList.ContextMenu.Items.Add(hideAllItem);
-		ChannelList.ContextMenu.Items.Add(ToggleAllMenuItem);
+		ChannelList.ContextMenu.Items.Add(OneAtATimeMenuItem);
 
 		hostGrid = new Grid();
 		formsHost = new System.Windows.Forms.Integration.WindowsFormsHost();
@@ -264,51 +264,51 @@ public partial class MainWindow : Window
 
 		// Menus: File, View (display flags), import options and the index column.
 		fileMenuItem.Header = "File";
-		editMenuItem.Header = "Open";
-		resetZoomMenuItem.Header = "New";
-		hValSegMenuItem.Header = "About";
-		fallbackMenuItem.Header = "Version";
-		mouseValMenuItem.Header = "Licence";
-		fileMenuItem.Items.Add(editMenuItem);
-		fileMenuItem.Items.Add(resetZoomMenuItem);
+		openMenuItem.Header = "Open";
+		newMenuItem.Header = "New";
+		aboutMenuItem.Header = "About";
+		versionMenuItem.Header = "Version";
+		licenceMenuItem.Header = "Licence";
+		fileMenuItem.Items.Add(openMenuItem);
+		fileMenuItem.Items.Add(newMenuItem);
 		fileMenuItem.Items.Add(new Separator());
-		fileMenuItem.Items.Add(hValSegMenuItem);
-		fileMenuItem.Items.Add(fallbackMenuItem);
-		fileMenuItem.Items.Add(mouseValMenuItem);
+		fileMenuItem.Items.Add(aboutMenuItem);
+		fileMenuItem.Items.Add(versionMenuItem);
+		fileMenuItem.Items.Add(licenceMenuItem);
 		viewMenuItem.Header = "View";
-		AddOptionItem(viewMenuItem, bioMenuItem, "Top head", "showTopHead");
-		AddOptionItem(viewMenuItem, bisMenuItem, "Y labels", "showVValSeg");
-		AddOptionItem(viewMenuItem, bipMenuItem, "Left head", "showLeftHead");
-		AddOptionItem(viewMenuItem, biqMenuItem, "Bottom head", "showBottomHead");
-		AddOptionItem(viewMenuItem, bitMenuItem, "X labels", "showHValSeg");
-		AddOptionItem(viewMenuItem, birMenuItem, "Scroll bar", "showHScroll");
-		AddOptionItem(viewMenuItem, bjiMenuItem, "Grid", "showGrid");
-		AddOptionItem(viewMenuItem, biuvMenuItem, "Pan", "allowDrag");
-		AddOptionItem(viewMenuItem, biwxMenuItem, "Zoom", "allowScale");
-		AddOptionItem(viewMenuItem, biiMenuItem, "Right-click cut", "allowTruncate");
-		AddOptionItem(viewMenuItem, bihMenuItem, "Values under pointer", "showMouseVal");
-		displayMenuItem.Header = "Import";
-		AddOptionItem(displayMenuItem, importMenuItem, "Assign columns", "ManualAssign");
-		AddOptionItem(displayMenuItem, exportMenuItem, "One curve", "OneCurveMode");
-		AddOptionItem(displayMenuItem, selectAllMenuItem, "First row is names", "isFirstRow2Nmae");
-		AddOptionItem(displayMenuItem, gridMenuItem, "Hex values", "HexMode");
-		AddOptionItem(displayMenuItem, zoomMenuItem, "Auto adapt", "AutoAdapt");
-		axisComboBox.ItemsSource = Enum.GetValues(typeof(EvnoVan.HexType));
-		axisComboBox.SetBinding(Selector.SelectedItemProperty, new Binding("HexModeType") { Source = Options, Mode = BindingMode.TwoWay });
-		displayMenuItem.Items.Add(axisComboBox);
-		columnMenuItem.Header = "Index column";
+		AddOptionItem(viewMenuItem, topHeadMenuItem, "Top head", "showTopHead");
+		AddOptionItem(viewMenuItem, yLabelsMenuItem, "Y labels", "showVValSeg");
+		AddOptionItem(viewMenuItem, leftHeadMenuItem, "Left head", "showLeftHead");
+		AddOptionItem(viewMenuItem, bottomHeadMenuItem, "Bottom head", "showBottomHead");
+		AddOptionItem(viewMenuItem, xLabelsMenuItem, "X labels", "showHValSeg");
+		AddOptionItem(viewMenuItem, scrollBarMenuItem, "Scroll bar", "showHScroll");
+		AddOptionItem(viewMenuItem, gridMenuItem, "Grid", "showGrid");
+		AddOptionItem(viewMenuItem, panMenuItem, "Pan", "allowDrag");
+		AddOptionItem(viewMenuItem, zoomMenuItem, "Zoom", "allowScale");
+		AddOptionItem(viewMenuItem, rightClickCutMenuItem, "Right-click cut", "allowTruncate");
+		AddOptionItem(viewMenuItem, valuesOnHoverMenuItem, "Values under pointer", "showMouseVal");
+		importMenuItem.Header = "Import";
+		AddOptionItem(importMenuItem, manualAssignMenuItem, "Assign columns", "ManualAssign");
+		AddOptionItem(importMenuItem, oneCurveMenuItem, "One curve", "OneCurveMode");
+		AddOptionItem(importMenuItem, firstRowNamesMenuItem, "First row is names", "isFirstRow2Nmae");
+		AddOptionItem(importMenuItem, hexModeMenuItem, "Hex values", "HexMode");
+		AddOptionItem(importMenuItem, autoAdaptMenuItem, "Auto adapt", "AutoAdapt");
+		hexTypeComboBox.ItemsSource = Enum.GetValues(typeof(EvnoVan.HexType));
+		hexTypeComboBox.SetBinding(Selector.SelectedItemProperty, new Binding("HexModeType") { Source = Options, Mode = BindingMode.TwoWay });
+		importMenuItem.Items.Add(hexTypeComboBox);
+		indexColumnMenuItem.Header = "Index column";
 		mainMenu.Items.Add(fileMenuItem);
 		mainMenu.Items.Add(viewMenuItem);
-		mainMenu.Items.Add(displayMenuItem);
-		mainMenu.Items.Add(columnMenuItem);
+		mainMenu.Items.Add(importMenuItem);
+		mainMenu.Items.Add(indexColumnMenuItem);
 
 		// Placement: the menu, the body (side lists beside the chart) and the status line.
 		rootGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 		rootGrid.RowDefinitions.Add(new RowDefinition());
 		rootGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 		rootGrid.Children.Add(mainMenu);
-		Grid.SetRow(chartGrid, 1);
-		rootGrid.Children.Add(chartGrid);
+		Grid.SetRow(bodyGrid, 1);
+		rootGrid.Children.Add(bodyGrid);
 		Grid.SetRow(statusPanel, 2);
 		rootGrid.Children.Add(statusPanel);
 		statusPanel.Orientation = Orientation.Horizontal;
@@ -316,24 +316,24 @@ public partial class MainWindow : Window
 		statusPanel.Children.Add(labelUser);
 		statusPanel.Children.Add(labelStatus);
 		statusPanel.Children.Add(statusText);
-		chartGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(240) });
-		chartGrid.ColumnDefinitions.Add(new ColumnDefinition());
-		chartGrid.Children.Add(sideGrid);
-		Grid.SetColumn(loadingGrid, 1);
-		chartGrid.Children.Add(loadingGrid);
+		bodyGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(240) });
+		bodyGrid.ColumnDefinitions.Add(new ColumnDefinition());
+		bodyGrid.Children.Add(sideGrid);
+		Grid.SetColumn(chartGrid, 1);
+		bodyGrid.Children.Add(chartGrid);
 		sideGrid.RowDefinitions.Add(new RowDefinition());
 		sideGrid.RowDefinitions.Add(new RowDefinition());
 		sideGrid.RowDefinitions.Add(new RowDefinition());
 		sideGrid.Children.Add(ChannelList);
-		Grid.SetRow(columnListView, 1);
-		sideGrid.Children.Add(columnListView);
-		Grid.SetRow(columnList, 2);
-		sideGrid.Children.Add(columnList);
-		loadingGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-		loadingGrid.Children.Add(hostGrid);
-		Grid.SetRow(chartHostGrid, 1);
-		chartHostGrid.Children.Add(chartHost);
-		loadingGrid.Children.Add(chartHostGrid);
+		Grid.SetRow(indexColumnList, 1);
+		sideGrid.Children.Add(indexColumnList);
+		Grid.SetRow(dataColumnList, 2);
+		sideGrid.Children.Add(dataColumnList);
+		chartGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+		chartGrid.Children.Add(hostGrid);
+		Grid.SetRow(adGrid, 1);
+		adGrid.Children.Add(adSlideshow);
+		chartGrid.Children.Add(adGrid);
 	}
 
 	/// <summary>
@@ -413,7 +413,7 @@ public partial class MainWindow : Window
 		RunStartupChecks();
 	}
 
-	private void OnWindowClosed(object sender, EventArgs e)
+	private void OnCutWindowClosed(object sender, EventArgs e)
 	{
 		ActivateWindow(this);
 	}
@@ -422,7 +422,7 @@ public partial class MainWindow : Window
 	/// NoInlining keeps this as a separate call frame instead of being merged into callers.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void ShowFatalError()
+	private void ClearTitle()
 	{
 		SetTitle(this, string.Empty);
 	}

@@ -23,7 +23,7 @@ public partial class MainWindow : Window
             void CloseAll()
             {
                 Owner.dataRows.Clear();
-                Owner.columnNames.Clear();
+                Owner.rowLabels.Clear();
                 // An exception may end the import before the file or the reader is open.
                 if (fileStream != null)
                 {
@@ -41,8 +41,8 @@ public partial class MainWindow : Window
             {
                 // FileShare.ReadWrite lets the file be read while another process still holds it
                 // open for writing.
-                fileStream = OpenFile(Caption, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                Encoding enc = EncodingDetector.DetectFileEncoding(Caption);
+                fileStream = OpenFile(FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                Encoding enc = EncodingDetector.DetectFileEncoding(FileName);
                 sr = CreateReader(fileStream, enc);
                 string str = "";
                 // Comma and tab are both accepted on every line, so mixed separators split the
@@ -219,7 +219,7 @@ public partial class MainWindow : Window
 
                         if (Owner.selectedColumnIndex >= 0)
                         {
-                            Owner.columnNames.Add(builder.ColumnNames[Owner.selectedColumnIndex]);
+                            Owner.rowLabels.Add(builder.ColumnNames[Owner.selectedColumnIndex]);
                         }
                     }
 
@@ -269,7 +269,7 @@ public partial class MainWindow : Window
                         // values in dataRows.
                         if (Owner.selectedColumnIndex >= 0)
                         {
-                            Owner.columnNames.Add(by[Owner.selectedColumnIndex]);
+                            Owner.rowLabels.Add(by[Owner.selectedColumnIndex]);
                         }
 
                         lineNumber++;
@@ -282,7 +282,7 @@ public partial class MainWindow : Window
                     }
                     else
                     {
-                        Owner.chartControl.PopulateSeries(Owner.dataRows, Owner.columnNames);
+                        Owner.chartControl.PopulateSeries(Owner.dataRows, Owner.rowLabels);
                     }
 
                     InvokeOnDispatcher(GetDispatcher(Owner), SetCaption);
@@ -413,7 +413,7 @@ public partial class MainWindow : Window
 
                     if (Owner.selectedColumnIndex >= 0)
                     {
-                        Owner.columnNames.Add(columnSet.LabelNames[Owner.selectedColumnIndex]);
+                        Owner.rowLabels.Add(columnSet.LabelNames[Owner.selectedColumnIndex]);
                     }
 
                     lineNumber++;
@@ -434,7 +434,7 @@ public partial class MainWindow : Window
 
                 if (Owner.selectedColumnIndex >= 0)
                 {
-                    Owner.columnNames.Add(secondCells[Owner.selectedColumnIndex]);
+                    Owner.rowLabels.Add(secondCells[Owner.selectedColumnIndex]);
                 }
 
                 lineNumber++;
@@ -479,7 +479,7 @@ public partial class MainWindow : Window
 
                     if (Owner.selectedColumnIndex >= 0)
                     {
-                        Owner.columnNames.Add(by[Owner.selectedColumnIndex]);
+                        Owner.rowLabels.Add(by[Owner.selectedColumnIndex]);
                     }
 
                     lineNumber++;
@@ -491,7 +491,7 @@ public partial class MainWindow : Window
                 }
                 else
                 {
-                    Owner.chartControl.PopulateSeries(Owner.dataRows, Owner.columnNames);
+                    Owner.chartControl.PopulateSeries(Owner.dataRows, Owner.rowLabels);
                 }
 
                 InvokeOnDispatcher(GetDispatcher(Owner), SetCaption);
@@ -510,7 +510,7 @@ public partial class MainWindow : Window
                 // flushed and redrawn even after an aborted import.
                 Owner.chartControl.FitToWidth();
                 SleepFor(200);
-                InvokeOnDispatcher(GetDispatcher(Owner), RefreshChart);
+                InvokeOnDispatcher(GetDispatcher(Owner), CloseLoadingWindow);
             }
         }
     }

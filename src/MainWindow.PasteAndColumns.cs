@@ -9,23 +9,23 @@ using System.Windows.Input;
 
 public partial class MainWindow : Window {
 
-	private void EnsureViewModel() {
-		if (reportWriter == null) {
-			reportWriter = new AboutWindow();
+	private void ShowLoadingWindow() {
+		if (loadingWindow == null) {
+			loadingWindow = new AboutWindow();
 		}
-		reportWriter.Owner = this;
-		reportWriter.Show();
+		loadingWindow.Owner = this;
+		loadingWindow.Show();
 		mainMenu.IsEnabled = false;
-		loadingGrid.AllowDrop = false;
+		chartGrid.AllowDrop = false;
 	}
 
-	private void ReleaseViewModel() {
-		if (reportWriter != null) {
-			reportWriter.Close();
-			reportWriter = null;
+	private void CloseLoadingWindow() {
+		if (loadingWindow != null) {
+			loadingWindow.Close();
+			loadingWindow = null;
 		}
 		mainMenu.IsEnabled = true;
-		loadingGrid.AllowDrop = true;
+		chartGrid.AllowDrop = true;
 		this.Activate();
 	}
 
@@ -38,7 +38,7 @@ public partial class MainWindow : Window {
 				return;
 			}
 
-			// EnsureViewModel disables the menu, so Ctrl+V is ignored while a paste is still
+			// ShowLoadingWindow disables the menu, so Ctrl+V is ignored while a paste is still
 			// loading.
 			if (mainMenu.IsEnabled) {
 				try {
@@ -50,20 +50,20 @@ public partial class MainWindow : Window {
 					}
 
 					// The current table is cleared first, and the menu and drag-drop stay off
-					// until ReleaseViewModel.
+					// until CloseLoadingWindow.
 					OnNewClick(this, null);
-					EnsureViewModel();
+					ShowLoadingWindow();
 
 					// Call the custom function for getting excel data from clipboard
 					if (SaveClipboardToFile(myFilePath)) {
 						LoadFile(myFilePath, true);
 					}
 
-					ReleaseViewModel();
+					CloseLoadingWindow();
 				}
 				catch {
 					// A failed load still gives the menu and drag-drop back.
-					ReleaseViewModel();
+					CloseLoadingWindow();
 					MessageBox.Show(">>> Error : Something wrong while searching for cell or string to analyze. Pleasee check your copy.");
 				}
 			}
@@ -161,19 +161,19 @@ public partial class MainWindow : Window {
 		return true;
 	}
 
-	private void CheckAllColumns(object sender, RoutedEventArgs e) {
-		foreach (ColumnMapping column in columnList.SelectedItems) {
+	private void CheckSelectedColumns(object sender, RoutedEventArgs e) {
+		foreach (ColumnMapping column in dataColumnList.SelectedItems) {
 			column.DataColumnCheck = true;
 		}
 	}
 
-	private void UncheckAllColumns(object sender, RoutedEventArgs e) {
-		foreach (ColumnMapping column in columnList.SelectedItems) {
+	private void UncheckSelectedColumns(object sender, RoutedEventArgs e) {
+		foreach (ColumnMapping column in dataColumnList.SelectedItems) {
 			column.DataColumnCheck = false;
 		}
 	}
 
-	private void HandleColumnUnchecked(object sender, RoutedEventArgs e) {
+	private void OnIndexColumnChecked(object sender, RoutedEventArgs e) {
 		// The checkbox content holds the column's position in columns.
 		int index = Convert.ToInt32(((CheckBox)sender).Content);
 
@@ -190,12 +190,12 @@ public partial class MainWindow : Window {
 		RenumberAxisNumbers(null, null);
 	}
 
-	private void HandleIndexUnchecked(object sender, RoutedEventArgs e) {
+	private void OnDataColumnChecked(object sender, RoutedEventArgs e) {
 		int index = Convert.ToInt32(((CheckBox)sender).Content);
 		columns[index].IndexColumnCheck = false;
 	}
 
-	private void HandleAxisReset(object sender, RoutedEventArgs e) {
+	private void OnDataColumnUnchecked(object sender, RoutedEventArgs e) {
 		int index = Convert.ToInt32(((CheckBox)sender).Content);
 		columns[index].DataColumnAxisNum = 0;
 		RenumberAxisNumbers(null, null);
@@ -285,10 +285,10 @@ public partial class MainWindow : Window {
 			header = header + "INDEX_COLUMN_SUMMARY_END";
 
 			if (hasIndexColumn) {
-				columnMenuItem.Header = header;
+				indexColumnMenuItem.Header = header;
 			}
 			else {
-				columnMenuItem.Header = headerText;
+				indexColumnMenuItem.Header = headerText;
 			}
 		}
 	}
@@ -300,50 +300,50 @@ public partial class MainWindow : Window {
 		}
 	}
 
-	private void OnBioItemClick(object sender, RoutedEventArgs e) {
-		chartControl.ShowTopHead = bioMenuItem.IsChecked;
+	private void OnTopHeadItemClick(object sender, RoutedEventArgs e) {
+		chartControl.ShowTopHead = topHeadMenuItem.IsChecked;
 	}
 
-	private void OnBisItemClick(object sender, RoutedEventArgs e) {
-		chartControl.ShowYLabels = bisMenuItem.IsChecked;
+	private void OnYLabelsItemClick(object sender, RoutedEventArgs e) {
+		chartControl.ShowYLabels = yLabelsMenuItem.IsChecked;
 	}
 
-	private void OnBipItemClick(object sender, RoutedEventArgs e) {
-		chartControl.ShowLeftHead = bipMenuItem.IsChecked;
+	private void OnLeftHeadItemClick(object sender, RoutedEventArgs e) {
+		chartControl.ShowLeftHead = leftHeadMenuItem.IsChecked;
 	}
 
-	private void OnBiqItemClick(object sender, RoutedEventArgs e) {
-		chartControl.ShowBottomHead = biqMenuItem.IsChecked;
+	private void OnBottomHeadItemClick(object sender, RoutedEventArgs e) {
+		chartControl.ShowBottomHead = bottomHeadMenuItem.IsChecked;
 	}
 
-	private void OnBitItemClick(object sender, RoutedEventArgs e) {
-		chartControl.ShowXLabels = bitMenuItem.IsChecked;
+	private void OnXLabelsItemClick(object sender, RoutedEventArgs e) {
+		chartControl.ShowXLabels = xLabelsMenuItem.IsChecked;
 	}
 
-	private void OnBirItemClick(object sender, RoutedEventArgs e) {
-		chartControl.ShowHorizontalScrollBar = birMenuItem.IsChecked;
+	private void OnScrollBarItemClick(object sender, RoutedEventArgs e) {
+		chartControl.ShowHorizontalScrollBar = scrollBarMenuItem.IsChecked;
 	}
 
-	private void OnBjiItemClick(object sender, RoutedEventArgs e) {
-		chartControl.ShowGrid = bjiMenuItem.IsChecked;
+	private void OnGridItemClick(object sender, RoutedEventArgs e) {
+		chartControl.ShowGrid = gridMenuItem.IsChecked;
 	}
 
-	private void OnBiuvItemClick(object sender, RoutedEventArgs e) {
+	private void OnPanItemClick(object sender, RoutedEventArgs e) {
 		// One item switches panning in both directions.
-		chartControl.AllowHorizontalPan = biuvMenuItem.IsChecked;
-		chartControl.AllowVerticalPan = biuvMenuItem.IsChecked;
+		chartControl.AllowHorizontalPan = panMenuItem.IsChecked;
+		chartControl.AllowVerticalPan = panMenuItem.IsChecked;
 	}
 
-	private void OnBiwxItemClick(object sender, RoutedEventArgs e) {
-		chartControl.AllowHorizontalZoom = biwxMenuItem.IsChecked;
-		chartControl.AllowVerticalZoom = biwxMenuItem.IsChecked;
+	private void OnZoomItemClick(object sender, RoutedEventArgs e) {
+		chartControl.AllowHorizontalZoom = zoomMenuItem.IsChecked;
+		chartControl.AllowVerticalZoom = zoomMenuItem.IsChecked;
 	}
 
-	private void OnBiiItemClick(object sender, RoutedEventArgs e) {
-		chartControl.AllowRightClickCut = biiMenuItem.IsChecked;
+	private void OnRightClickCutItemClick(object sender, RoutedEventArgs e) {
+		chartControl.AllowRightClickCut = rightClickCutMenuItem.IsChecked;
 	}
 
-	private void OnBihItemClick(object sender, RoutedEventArgs e) {
-		chartControl.ShowValuesOnHover = bihMenuItem.IsChecked;
+	private void OnValuesOnHoverItemClick(object sender, RoutedEventArgs e) {
+		chartControl.ShowValuesOnHover = valuesOnHoverMenuItem.IsChecked;
 	}
 }

@@ -23,18 +23,18 @@ public partial class MainWindow : Window
 	private ObservableCollection<SeriesItem> channels;
 	private NotifyingCollection<ColumnMapping> columns;
 	private List<List<double>> dataRows;
-	private List<string> columnNames;
+	private List<string> rowLabels;
 	private int selectedColumnIndex;
 	private List<DataColStruct> selectedColumns;
 	private System.Drawing.Color[] seriesPalette = new System.Drawing.Color[] { System.Drawing.Color.Red, System.Drawing.Color.Lime, System.Drawing.Color.DodgerBlue, System.Drawing.Color.Yellow, System.Drawing.Color.Magenta, System.Drawing.Color.Cyan, System.Drawing.Color.Orange, System.Drawing.Color.White };
-	private bool isAllVisible;
-	private System.Windows.Forms.OpenFileDialog any;
-	private AboutWindow reportWriter;
+	private bool isSingleVisible;
+	private System.Windows.Forms.OpenFileDialog openFileDialog;
+	private AboutWindow loadingWindow;
 
 	public static string LicenseCode;
 	public static string ServerUrl;
 	public static string InstallPath;
-	private static int instanceCount;
+	private static int cutWindowCount;
 	private string pendingMessage;
 	public bool IsActivated;
 	private bool isReadOnly;
@@ -74,11 +74,11 @@ public partial class MainWindow : Window
 		columns = new NotifyingCollection<ColumnMapping>();
 		columns.ItemPropertyChanged += UpdateColumnSummary;
 		dataRows = new List<List<double>>();
-		columnNames = new List<string>();
+		rowLabels = new List<string>();
 		selectedColumns = new List<DataColStruct>();
 		ChannelList.ItemsSource = channels;
-		columnListView.ItemsSource = columns;
-		columnList.ItemsSource = columns;
+		indexColumnList.ItemsSource = columns;
+		dataColumnList.ItemsSource = columns;
 		chartControl = new ChartControl();
 		// The chart's heads and labels are drawn light on its back colour.
 		SetControlBackColor(chartControl, System.Drawing.Color.Black);
@@ -136,7 +136,7 @@ public partial class MainWindow : Window
 			indexItem.SetBinding(MenuItem.IsCheckedProperty, new Binding("IndexColumnCheck") { Source = column, Mode = BindingMode.TwoWay });
 			indexItem.Checked += ClearIndexChecksFromMenu;
 			indexItem.Unchecked += UncheckMenuIndexItem;
-			columnMenuItem.Items.Add(indexItem);
+			indexColumnMenuItem.Items.Add(indexItem);
 		}
 	}
 
@@ -190,20 +190,20 @@ public partial class MainWindow : Window
 		RegistrySettingsStore.Save(Options);
 	}
 
-	private void OnSelectionChanged(object sender, EventArgs e)
+	private void OnMainWindowClosed(object sender, EventArgs e)
 	{
 		// Ends the process, so a running import cannot keep it alive.
 		ExitProcess(GetExitCode());
 	}
 
-	private void OpenViewerWindow(object sender, RoutedEventArgs e)
+	private void OpenAboutWindow(object sender, RoutedEventArgs e)
 	{
 		AboutWindow aboutWindow = new AboutWindow();
 		SetOwner(aboutWindow, this);
 		ShowWindow(aboutWindow);
 	}
 
-	private void OpenSettingsDialog(object sender, RoutedEventArgs e)
+	private void OpenVersionWindow(object sender, RoutedEventArgs e)
 	{
 		UpdateNoticeWindow noticeWindow = new UpdateNoticeWindow(this);
 		noticeWindow.LatestVersion = VersionInfo.AssemblyVersion;
@@ -212,7 +212,7 @@ public partial class MainWindow : Window
 		ShowWindow(noticeWindow);
 	}
 
-	private void OpenProfileDialog(object sender, RoutedEventArgs e)
+	private void OpenLicenceWindow(object sender, RoutedEventArgs e)
 	{
 		RunStartupChecks();
 	}
@@ -241,7 +241,7 @@ public partial class MainWindow : Window
 	/// </summary>
 	public void ShowHostView()
 	{
-		chartHost.Visibility = Visibility.Collapsed;
+		adSlideshow.Visibility = Visibility.Collapsed;
 	}
 
 	private static string ReadFirstManagementValue()
@@ -298,12 +298,12 @@ public partial class MainWindow : Window
 		cutChart.PopulateSeries(values, chartControl.UseInputAsXAxis ? chartControl.Labels.GetRange(first, count) : null);
 		cutChart.FitToWidth();
 
-		instanceCount++;
+		cutWindowCount++;
 		Window window = CreateWindow();
 		SetOwner(window, this);
 		SetStartupLocation(window, WindowStartupLocation.CenterOwner);
 		SetSizeToContent(window, SizeToContent.WidthAndHeight);
-		SetTitle(window, GetTitle() + " (" + instanceCount + ")");
+		SetTitle(window, GetTitle() + " (" + cutWindowCount + ")");
 		SetResizeMode(window, ResizeMode.CanResize);
 		System.Windows.Forms.Integration.WindowsFormsHost host = CreateFormsHost();
 		SetHostChild(host, cutChart);
@@ -312,7 +312,7 @@ public partial class MainWindow : Window
 		SetElementHeight(host, GetActualHeight(formsHost));
 		SetControlBackColor(cutChart, GetControlBackColor(chartControl));
 		SetContent(window, host);
-		AddClosedHandler(window, OnWindowClosed);
+		AddClosedHandler(window, OnCutWindowClosed);
 		ShowWindow(window);
 	}
 

@@ -36,7 +36,7 @@ public partial class MainWindow : Window
 		CheckBox checkBox = sender as CheckBox;
 		SeriesItem seriesItem = (SeriesItem)GetDataContext(checkBox);
 		// In single-visible mode, checking one channel hides all the others first.
-		if (this.isAllVisible && GetIsChecked(checkBox) == true)
+		if (this.isSingleVisible && GetIsChecked(checkBox) == true)
 		{
 			for (int i = 0; i < this.channels.Count; i++)
 			{
@@ -103,7 +103,7 @@ public partial class MainWindow : Window
 		}
 	}
 
-	private void OnSelectAllClick(object sender, RoutedEventArgs e)
+	private void OnShowSelectedClick(object sender, RoutedEventArgs e)
 	{
 		foreach (SeriesItem seriesItem in GetSelectedItems(this.ChannelList))
 		{
@@ -113,7 +113,7 @@ public partial class MainWindow : Window
 		this.ApplyAutoAdapt();
 	}
 
-	private void OnDeselectAllClick(object sender, RoutedEventArgs e)
+	private void OnHideSelectedClick(object sender, RoutedEventArgs e)
 	{
 		foreach (SeriesItem seriesItem in GetSelectedItems(this.ChannelList))
 		{
@@ -123,12 +123,12 @@ public partial class MainWindow : Window
 		this.ApplyAutoAdapt();
 	}
 
-	private void OnResetClick(object sender, RoutedEventArgs e)
+	private void OnShowAllClick(object sender, RoutedEventArgs e)
 	{
 		// Leaves single-visible mode and unchecks its menu item before showing every channel, so
 		// the two stay in step.
-		this.isAllVisible = false;
-		SetMenuItemChecked(this.ToggleAllMenuItem, false);
+		this.isSingleVisible = false;
+		SetMenuItemChecked(this.OneAtATimeMenuItem, false);
 		for (int i = 0; i < this.chartControl.SeriesList.Count; i++)
 		{
 			this.chartControl.SetSeriesVisible(i, true);
@@ -146,12 +146,12 @@ public partial class MainWindow : Window
 		}
 	}
 
-	private void OnAutoFitToggled(object sender, RoutedEventArgs e)
+	private void OnOneAtATimeToggled(object sender, RoutedEventArgs e)
 	{
 		MenuItem menuItem = sender as MenuItem;
-		this.isAllVisible = IsMenuItemChecked(menuItem);
+		this.isSingleVisible = IsMenuItemChecked(menuItem);
 		// Shows only the first channel, when there is one.
-		if (this.isAllVisible)
+		if (this.isSingleVisible)
 		{
 			this.HideAllChannels(null, null);
 			if (this.channels.Count > 0)
@@ -249,12 +249,12 @@ public partial class MainWindow : Window
 	{
 		// Rows and column names are cleared even if the dialog is then cancelled.
 		this.dataRows.Clear();
-		this.columnNames.Clear();
-		this.any = CreateOpenFileDialog();
-		SetFileFilter(this.any, Module.ca<string>(1079537811));
-		if (ShowDialogResult(this.any) == System.Windows.Forms.DialogResult.OK)
+		this.rowLabels.Clear();
+		this.openFileDialog = CreateOpenFileDialog();
+		SetFileFilter(this.openFileDialog, Module.ca<string>(1079537811));
+		if (ShowDialogResult(this.openFileDialog) == System.Windows.Forms.DialogResult.OK)
 		{
-			this.LoadFile(GetFileName(this.any), false);
+			this.LoadFile(GetFileName(this.openFileDialog), false);
 		}
 	}
 
@@ -267,33 +267,33 @@ public partial class MainWindow : Window
 		this.chartControl.ResetScales();
 		this.chartControl.ChannelCount = 1;
 		this.channels.Clear();
-		InvokeOnDispatcher(GetDispatcher(this), new Action(ShowFatalError));
+		InvokeOnDispatcher(GetDispatcher(this), new Action(ClearTitle));
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	public void LoadFile(string fileName, bool isReloaded = false)
+	public void LoadFile(string fileName, bool isPasted = false)
 	{
 		ChartActions chartActions = new ChartActions();
-		chartActions.Caption = fileName;
+		chartActions.FileName = fileName;
 		chartActions.Owner = this;
-		chartActions.Flag = isReloaded;
+		chartActions.IsPasted = isPasted;
 		// Real-time curves never load from a file.
 		if (this.Options.IsRealTimeCurve)
 		{
-			ReleaseViewModel();
+			CloseLoadingWindow();
 			return;
 		}
-		string extension = GetFileExtension(chartActions.Caption);
+		string extension = GetFileExtension(chartActions.FileName);
 		if (IsNotEqual(extension, Module.bw<string>(11532611)) && IsNotEqual(extension, Module.bv<string>(-1468319318)) && IsNotEqual(extension, ""))
 		{
-			ReleaseViewModel();
+			CloseLoadingWindow();
 			ShowMessage(Module.bx<string>(-616566607));
 			return;
 		}
 		// Clears the chart and channel list before the import starts, so the new data does not mix
 		// with the old.
 		this.OnNewClick(this, null);
-		EnsureViewModel();
+		ShowLoadingWindow();
 		// Import runs on its own thread, so the window stays responsive while the file loads.
 		StartThread(CreateThread(new ThreadStart(chartActions.Import)));
 	}

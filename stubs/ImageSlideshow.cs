@@ -1,5 +1,5 @@
 // Stand-in for the ad slideshow that the maker's online service fills. Ad services are not
-// rebuilt: this plain control only gives the main window's chartHost its type.
+// rebuilt: this plain control only gives the main window's adSlideshow its type.
 public class ImageSlideshow : System.Windows.Controls.UserControl
 {
 }

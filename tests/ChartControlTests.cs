@@ -366,11 +366,11 @@ public class ChartControlTests
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
-    public void AddingDataThatRebuildsTheSeriesWhileAResetRunsOnAnotherThreadDoesNotDeadlock(bool compose)
+    public void AddingDataThatRebuildsTheSeriesWhileAResetRunsOnAnotherThreadDoesNotDeadlock(bool oneSample)
     {
         var c = new Probe { Size = new Size(800, 400), AutoFitX = true, IsOpen = true };
         c.AddSeries("s", Color.Lime);
-        var adder = new Thread(() => { if (compose) c.AddSample(new List<double> { 1 }); else c.PopulateSeries(new List<List<double>> { new List<double> { 1, 2 } }); }) { IsBackground = true };
+        var adder = new Thread(() => { if (oneSample) c.AddSample(new List<double> { 1 }); else c.PopulateSeries(new List<List<double>> { new List<double> { 1, 2 } }); }) { IsBackground = true };
         var reset = new Thread(c.ClearSamples) { IsBackground = true };
         // Holding the series lock stops the adder at its layout step, then the reset starts.
         lock (c.SeriesList)
@@ -385,7 +385,7 @@ public class ChartControlTests
     }
 
     [Fact]
-    public void ComposeAppendsOneSamplePerSeriesAndRefusesAMismatch()
+    public void AddSampleAppendsOneSamplePerSeriesAndRefusesAMismatch()
     {
         var c = Filled(3, 1, i => i, i => -i);
         Assert.Equal("", c.AddSample(new List<double> { 7, -7 }, "x"));
