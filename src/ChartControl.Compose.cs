@@ -5,7 +5,6 @@ using System.Windows.Forms;
 public partial class ChartControl : Control {
     public string AddSample(List<double> values, string label = null)
     {
-        ChartControl e = this;
         object lockObject = syncLock;
         bool syncLockTaken = false;
         bool lockTaken = false;
@@ -15,19 +14,19 @@ public partial class ChartControl : Control {
             // every early return below still releases them. syncLock comes first, then this, as
             // in the reset methods, since clearing or rebuilding the series takes syncLock.
             EnterLock(lockObject, ref syncLockTaken);
-            EnterLock(e, ref lockTaken);
+            EnterLock(this, ref lockTaken);
             if (values.Count == 0)
             {
                 // An empty string is returned both on success and when input is ignored here or
                 // while closed, so callers cannot tell these apart by the result.
                 return "";
             }
-            // The values in b match SeriesList by index, one per series.
+            // The values match SeriesList by index, one per series.
             if (values.Count != SeriesList.Count)
             {
                 return "Dimension error B and Out_Data.Count!";
             }
-            if (SeriesList[0].Samples.Count + 1 >= 2147483647)
+            if (SeriesList[0].Samples.Count + 1 >= int.MaxValue)
             {
                 return "Data capacity exceeded!";
             }
@@ -74,12 +73,11 @@ public partial class ChartControl : Control {
             {
                 SeriesList[i].Samples.Add(values[i]);
             }
-            // d may be null. One label is added per sample, so Labels stays aligned with Samples.
+            // label may be null; one label per sample keeps Labels aligned with Samples.
             Labels.Add(label);
             sampleCount = SeriesList[0].Samples.Count;
             if (LabelStep != 1)
             {
-                num2 = 2 * LabelStep;
                 for (int j = 0; j < num; j++)
                 {
                     SeriesList[j].PendingSamples.Add(values[j]);
@@ -149,7 +147,6 @@ public partial class ChartControl : Control {
             }
             else
             {
-                num2 = LabelStep;
                 if (autoFitX)
                 {
                     RecalculateLayout(true);
@@ -171,7 +168,7 @@ public partial class ChartControl : Control {
         } finally {
             if (lockTaken)
             {
-                ExitLock(e);
+                ExitLock(this);
             }
             if (syncLockTaken)
             {

@@ -84,14 +84,14 @@ public partial class ChartControl : Control
                }
                else if (axis.TopLabel > 0)
                {
-                  if (axis.TopLabel < (long)(ulong)axis.LabelInterval)
+                  if (axis.TopLabel < axis.LabelInterval)
                   {
                      step = (uint)axis.TopLabel;
                   }
                }
-               else if (axis.TopLabel > -(long)(ulong)axis.LabelInterval)
+               else if (axis.TopLabel > -axis.LabelInterval)
                {
-                  step = (uint)((long)(ulong)axis.LabelInterval - -axis.TopLabel);
+                  step = (uint)(axis.LabelInterval - -axis.TopLabel);
                }
                else
                {
@@ -104,7 +104,7 @@ public partial class ChartControl : Control
                {
                   // Only multiples of LabelInterval get a tick and a label. Once one is reached,
                   // step becomes LabelInterval, so every later value stays on a multiple.
-                  if (value % (long)(ulong)axis.LabelInterval == 0L)
+                  if (value % axis.LabelInterval == 0L)
                   {
                      step = axis.LabelInterval;
                      // This maps UpperLimit to top and LowerLimit to top + axisHeight - 1,
@@ -133,7 +133,7 @@ public partial class ChartControl : Control
             {
                // Alpha 55 makes the separator a faint tint of rowHeaderLineColor. The footer below uses the
                // same tint.
-               SolidBrush separator = CreateBrush(Color.FromArgb(55, (int)rowHeaderLineColor.R, (int)rowHeaderLineColor.G, (int)rowHeaderLineColor.B));
+               SolidBrush separator = CreateBrush(Color.FromArgb(55, rowHeaderLineColor.R, rowHeaderLineColor.G, rowHeaderLineColor.B));
                try
                {
                   FillRect(b, separator, new Rectangle(axisX, top + axisHeight, width, 8));
@@ -148,7 +148,7 @@ public partial class ChartControl : Control
             }
          }
 
-         SolidBrush footer = CreateBrush(Color.FromArgb(55, (int)rowHeaderLineColor.R, (int)rowHeaderLineColor.G, (int)rowHeaderLineColor.B));
+         SolidBrush footer = CreateBrush(Color.FromArgb(55, rowHeaderLineColor.R, rowHeaderLineColor.G, rowHeaderLineColor.B));
          try
          {
             FillRect(b, footer, new Rectangle(axisX, height - BottomMargin, width, FooterHeight));
@@ -394,7 +394,7 @@ public partial class ChartControl : Control
       position = SeriesList.Count - 1;
       if (seriesAdded != null)
       {
-         // The event receives the caller's b, not any substituted label.
+         // The event receives the caller's label, not any substituted one.
          ItemRemovedEventArgs args = new ItemRemovedEventArgs(label, color, position);
          seriesAdded.Invoke(this, args);
       }

@@ -7,7 +7,7 @@ public partial class ChartControl : Control
     {
         int first = (int)FloorValue((ScrollOffset - 1.0) / (double)ItemInterval) + 1;
         FirstVisible = first;
-        FirstVisibleX = (int)((long)(first + 1 - 1) * (long)ItemInterval + 1 - ScrollOffset) - 1;
+        FirstVisibleX = (int)((long)first * ItemInterval + 1 - ScrollOffset) - 1;
         // Steps back until the first column starts at or left of the edge. With interval 10 and
         // offset 25: 3 and 5, then 2 and -5.
         while (FirstVisibleX > 0)
@@ -41,10 +41,10 @@ public partial class ChartControl : Control
         int length = ToBytes(GetDefaultEncoding(), text).Length;
         if (!IsBold(font))
         {
-            return (int)(5f + (float)length * (GetFontSize(font) / 2f));
+            return (int)(5f + length * (GetFontSize(font) / 2f));
         }
         // Bold adds 2 per byte. At size 10, 4 bytes give 33, not 25.
-        return (int)(5f + (float)length * (GetFontSize(font) / 2f + 2f));
+        return (int)(5f + length * (GetFontSize(font) / 2f + 2f));
     }
 
     protected virtual int MeasureTextLength(string text)

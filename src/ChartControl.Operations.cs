@@ -6,7 +6,7 @@ public partial class ChartControl : Control
 {
 	public void RemoveSeriesAt(int index)
 	{
-		// Built before RemoveAt, because afterwards index b names a different series or is out of
+		// Built before RemoveAt, because afterwards index names a different series or is out of
 		// range, and handlers must get the removed series' label and tint.
 		ItemRemovedEventArgs args = new ItemRemovedEventArgs(this.SeriesList[index].Label, this.SeriesList[index].Tint, index);
 		this.SeriesList.RemoveAt(index);
@@ -98,11 +98,10 @@ public partial class ChartControl : Control
 			// Locks are taken syncLock first, then this, as in the other reset methods; taking
 			// them in the other order could deadlock.
 			Monitor.Enter(obj, ref flag);
-			ChartControl self = this;
 			bool flag2 = false;
 			try
 			{
-				Monitor.Enter(self, ref flag2);
+				Monitor.Enter(this, ref flag2);
 				// Only sample data is cleared; series, colours, ItemInterval and LabelStep stay.
 				foreach (Series series in this.SeriesList)
 				{
@@ -126,7 +125,7 @@ public partial class ChartControl : Control
 			{
 				if (flag2)
 				{
-					Monitor.Exit(self);
+					Monitor.Exit(this);
 				}
 			}
 		}
@@ -146,11 +145,10 @@ public partial class ChartControl : Control
 		try
 		{
 			Monitor.Enter(obj, ref flag);
-			ChartControl self = this;
 			bool flag2 = false;
 			try
 			{
-				Monitor.Enter(self, ref flag2);
+				Monitor.Enter(this, ref flag2);
 				this.ItemInterval = 1;
 				this.LabelStep = 1;
 				this.RebuildSeries();
@@ -158,8 +156,8 @@ public partial class ChartControl : Control
 				// the defaults.
 				foreach (Limits2 limits in this.Axes)
 				{
-					limits.UpperLimit = 10.0;
-					limits.LowerLimit = -10.0;
+					limits.UpperLimit = Limits.PlusTen;
+					limits.LowerLimit = Limits.MinusTen;
 				}
 				this.ArrangeItems(false);
 			}
@@ -167,7 +165,7 @@ public partial class ChartControl : Control
 			{
 				if (flag2)
 				{
-					Monitor.Exit(self);
+					Monitor.Exit(this);
 				}
 			}
 		}
@@ -187,15 +185,14 @@ public partial class ChartControl : Control
 		try
 		{
 			Monitor.Enter(obj, ref flag);
-			ChartControl self = this;
 			bool flag2 = false;
 			try
 			{
-				Monitor.Enter(self, ref flag2);
+				Monitor.Enter(this, ref flag2);
 				foreach (Limits2 limits in this.Axes)
 				{
-					limits.UpperLimit = 10.0;
-					limits.LowerLimit = -10.0;
+					limits.UpperLimit = Limits.PlusTen;
+					limits.LowerLimit = Limits.MinusTen;
 				}
 				this.ArrangeItems(false);
 			}
@@ -203,7 +200,7 @@ public partial class ChartControl : Control
 			{
 				if (flag2)
 				{
-					Monitor.Exit(self);
+					Monitor.Exit(this);
 				}
 			}
 		}
@@ -223,11 +220,10 @@ public partial class ChartControl : Control
 		try
 		{
 			Monitor.Enter(obj, ref flag);
-			ChartControl self = this;
 			bool flag2 = false;
 			try
 			{
-				Monitor.Enter(self, ref flag2);
+				Monitor.Enter(this, ref flag2);
 				this.ItemInterval = 1;
 				this.LabelStep = 1;
 				this.RebuildSeries();
@@ -237,7 +233,7 @@ public partial class ChartControl : Control
 			{
 				if (flag2)
 				{
-					Monitor.Exit(self);
+					Monitor.Exit(this);
 				}
 			}
 		}
@@ -257,11 +253,10 @@ public partial class ChartControl : Control
 		{
 			return;
 		}
-		ChartControl self = this;
 		bool flag = false;
 		try
 		{
-			Monitor.Enter(self, ref flag);
+			Monitor.Enter(this, ref flag);
 			this.FitAxesToData();
 			this.ArrangeItems(false);
 		}
@@ -269,7 +264,7 @@ public partial class ChartControl : Control
 		{
 			if (flag)
 			{
-				Monitor.Exit(self);
+				Monitor.Exit(this);
 			}
 		}
 	}
@@ -282,14 +277,13 @@ public partial class ChartControl : Control
 		}
 		object obj = this.syncLock;
 		bool syncFlag = false;
-		ChartControl self = this;
 		bool flag = false;
 		try
 		{
 			// syncLock first, then this, as in the reset methods: the layout rebuilds the series
 			// under syncLock.
 			Monitor.Enter(obj, ref syncFlag);
-			Monitor.Enter(self, ref flag);
+			Monitor.Enter(this, ref flag);
 			this.RecalculateLayout(false);
 			this.ArrangeItems(false);
 		}
@@ -297,7 +291,7 @@ public partial class ChartControl : Control
 		{
 			if (flag)
 			{
-				Monitor.Exit(self);
+				Monitor.Exit(this);
 			}
 			if (syncFlag)
 			{
@@ -359,11 +353,10 @@ public partial class ChartControl : Control
 		}
 		if (axisIndex < this.Axes.Count)
 		{
-			ChartControl self = this;
 			bool flag = false;
 			try
 			{
-				Monitor.Enter(self, ref flag);
+				Monitor.Enter(this, ref flag);
 				this.Axes[axisIndex].UpperLimit = upperLimit;
 				this.Axes[axisIndex].LowerLimit = lowerLimit;
 			}
@@ -371,7 +364,7 @@ public partial class ChartControl : Control
 			{
 				if (flag)
 				{
-					Monitor.Exit(self);
+					Monitor.Exit(this);
 				}
 			}
 			// Layout runs after the lock on this is released.

@@ -303,7 +303,7 @@ public partial class ChartControl : Control
             // Rows are stacked one font height apart, inside a 5 px padding.
             using (SolidBrush textBrush = CreateBrush(overlay.TextColor))
             {
-                DrawText(g, annotation.Text, GetControlFont(this), textBrush, (PointF)new Point(5 + overlay.BoxLocation.X, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this))));
+                DrawText(g, annotation.Text, GetControlFont(this), textBrush, new Point(5 + overlay.BoxLocation.X, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this))));
             }
             if (annotation.HasSwatch)
             {
@@ -324,13 +324,13 @@ public partial class ChartControl : Control
                     PointF[] points = new PointF[3];
 
                     //first triangle point
-                    points[0] = (PointF)new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)) - 3, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6 - 3);
+                    points[0] = new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)) - 3, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6 - 3);
 
                     //second triangle points
-                    points[1] = (PointF)new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)) - 3, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6 + 3);
+                    points[1] = new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)) - 3, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6 + 3);
 
                     //third triangle points
-                    points[2] = (PointF)new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)) - 9, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6);
+                    points[2] = new Point(5 + overlay.BoxLocation.X + (int)GetFontSize(GetControlFont(this)) - 9, 5 + overlay.BoxLocation.Y + counter * GetFontHeight(GetControlFont(this)) + 6);
 
                     // Draw polygon to screen.
                     FillPolygon(g, markerBrush, points);

@@ -464,12 +464,12 @@ public partial class ChartControl : Control
 	}
 
 	/// <summary>
-	/// The default of 2147483647 is int.MaxValue. The cap is expected to matter only together with
+	/// The default is int.MaxValue. The cap is expected to matter only together with
 	/// LimitDataCache.
 	/// </summary>
 	[Category("Customs")]
 	[Description("曲线数据的最大缓存大小")]
-	[DefaultValue(2147483647)]
+	[DefaultValue(int.MaxValue)]
 	public int MaxCacheSize
 	{
 		get

@@ -3,9 +3,9 @@ public class Limits2
 	/// <summary>
 	/// Default window is symmetric, from -10 to 10.
 	/// </summary>
-	public double UpperLimit = 10.0;
+	public double UpperLimit = Limits.PlusTen;
 
-	public double LowerLimit = -10.0;
+	public double LowerLimit = Limits.MinusTen;
 
 	public uint LabelInterval;
 

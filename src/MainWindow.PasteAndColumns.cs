@@ -117,7 +117,7 @@ public partial class MainWindow : Window {
 					using (StreamWriter streamWriter = new StreamWriter(new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite, FileShare.None), Encoding.UTF8)) {
 						using (StreamReader streamReader = new StreamReader(stream3, Encoding.Unicode)) {
 							while (!streamReader.EndOfStream) {
-								if ((read = streamReader.ReadBlock(buffer, 0, 4096)) <= 0) {
+								if ((read = streamReader.ReadBlock(buffer, 0, buffer.Length)) <= 0) {
 									break;
 								}
 

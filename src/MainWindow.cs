@@ -88,7 +88,7 @@ public partial class MainWindow : Window
 			// swatch matches the curve.
 			SolidBrush solidBrush = CreateSolidBrush(GetDialogColor(colorDialog));
 			Color color = GetBrushColor(solidBrush);
-			this.chartControl.SetSeriesColor(this.channels.IndexOf(seriesItem), Color.FromArgb((int)color.A, (int)color.R, (int)color.G, (int)color.B));
+			this.chartControl.SetSeriesColor(this.channels.IndexOf(seriesItem), Color.FromArgb(color.A, color.R, color.G, color.B));
 			seriesItem.color = CreateSolidColorBrush(System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B));
 		}
 	}
@@ -335,7 +335,7 @@ public partial class MainWindow : Window
 				case EvnoVan.HexType.Double:
 				{
 					byte[] doubleBytes = GetULongBytes(ToUInt64(text, 16));
-					value = (double)ToDouble(doubleBytes, 0);
+					value = ToDouble(doubleBytes, 0);
 					break;
 				}
 				// An unknown hex type fails without changing value.
