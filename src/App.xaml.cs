@@ -12,19 +12,19 @@ public partial class App : Application
     // into an already visible window.
     global::MainWindow mainWindow = new global::MainWindow();
     App.ShowWindow(mainWindow);
-    string[] strArray = App.GetStartupArgs(e);
+    string[] args = App.GetStartupArgs(e);
     // Only the first argument is used. An exact, case-sensitive "A" selects live-curve mode, an
     // existing file path is loaded, and anything else is ignored.
-    if (strArray.Length == 0)
+    if (args.Length == 0)
       return;
-    if (App.AreEqual(strArray[0], "A"))
+    if (App.AreEqual(args[0], "A"))
     {
       App.SetTitle(mainWindow, "EvnoVan 2.1.0");
       mainWindow.Options.IsRealTimeCurve = true;
     }
-    else if (App.FileExists(strArray[0]))
+    else if (App.FileExists(args[0]))
     {
-      mainWindow.LoadFile(strArray[0], false);
+      mainWindow.LoadFile(args[0], false);
     }
   }
 

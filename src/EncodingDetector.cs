@@ -44,7 +44,7 @@ internal static class EncodingDetector
 
     private static bool IsUTF8Encoding(FileStream fileStream)
     {
-        byte ASCII_BIT_MASK =  192;      // 1100 0000
+        byte TOP_TWO_BITS_MASK =  192;      // 1100 0000
         byte CONTINUATION_BYTE = 128;  // 1000 0000
 
         int i;
@@ -57,7 +57,7 @@ internal static class EncodingDetector
                 continue;
 
             // A continuation byte 10xxxxxx cannot start a character.
-            if ((c & ASCII_BIT_MASK) == CONTINUATION_BYTE)
+            if ((c & TOP_TWO_BITS_MASK) == CONTINUATION_BYTE)
                 return false;
 
             byte b = oneByte[0];
@@ -80,7 +80,7 @@ internal static class EncodingDetector
                     return false;
 
                 // According to the definition of variable length encoding
-                if ((oneByte[0] & ASCII_BIT_MASK) != CONTINUATION_BYTE)
+                if ((oneByte[0] & TOP_TWO_BITS_MASK) != CONTINUATION_BYTE)
                     return false;
             }
         }

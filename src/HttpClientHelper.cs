@@ -19,8 +19,8 @@ public class HttpClientHelper
             httpRequest.ContentType = "application/x-www-form-urlencoded";
             // ContentLength must be the gb2312 byte count, not the character count, because the
             // writer below encodes in gb2312.
-            var byteArray = Encoding.GetEncoding("gb2312").GetByteCount(data);
-            httpRequest.ContentLength = byteArray;
+            var byteCount = Encoding.GetEncoding("gb2312").GetByteCount(data);
+            httpRequest.ContentLength = byteCount;
             var postStream = httpRequest.GetRequestStream();
             var streamWriter = new StreamWriter(postStream, Encoding.GetEncoding("gb2312"));
             streamWriter.Write(data);
@@ -30,10 +30,10 @@ public class HttpClientHelper
             var httpRes = (HttpWebResponse)httpRequest.GetResponse();
             var resStream = httpRes.GetResponseStream();
             var resReader = new StreamReader(resStream, Encoding.GetEncoding("gb2312"));
-            var address = resReader.ReadToEnd();
+            var responseText = resReader.ReadToEnd();
             resReader.Close();
             resStream.Close();
-            return address;
+            return responseText;
         }
         catch (Exception ex)
         {
@@ -51,10 +51,10 @@ public class HttpClientHelper
         httpReq.ContentType = "application/x-www-form-urlencoded";
         var resStream = ((HttpWebResponse)httpReq.GetResponse()).GetResponseStream();
         var resReader = new StreamReader(resStream, Encoding.GetEncoding("gb2312"));
-        var address = resReader.ReadToEnd();
+        var responseText = resReader.ReadToEnd();
         resReader.Close();
         resStream.Close();
-        return address;
+        return responseText;
     }
 
     public static HttpWebResponse OpenResponseAllowingAnyCert(string url)
