@@ -137,7 +137,7 @@ public partial class ChartControl : Control
             {
                 double value = series.Points[PointerItem];
                 ValueBoxRows.Add(new Annotation(ConcatFour(Module.ca<string>(-958184401), series.Label, Module.ca<string>(-389607384), value.ToString()), true, series.Tint, isNear));
-                // Annotations[0] is the header and series rows follow it, so RowIndex + 1 is the
+                // ValueBoxRows[0] is the header and series rows follow it, so RowIndex + 1 is the
                 // row just added. The later rows use offsets +2, +3 and +4.
                 if (TextWidth < ToBytes(GetDefaultEncoding(), ValueBoxRows[RowIndex + 1].Text).Length)
                 {
